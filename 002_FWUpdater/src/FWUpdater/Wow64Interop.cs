@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using Microsoft.Win32;
+
+namespace FWUpdater
+{
+    /// <summary>
+    /// DisableWow64FSRedirection fills ptr with the old state; pass that value to
+    /// Wow64RevertWow64FsRedirection on the same thread.
+    /// </summary>
+    public class Wow64Interop
+    {
+        const string Kernel32dll = "Kernel32.Dll";
+
+        [DllImport(Wow64Interop.Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64DisableWow64FsRedirection")]
+        public static extern bool DisableWow64FSRedirection(ref IntPtr ptr);
+
+        [DllImport(Wow64Interop.Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64RevertWow64FsRedirection")]
+        public static extern bool Wow64RevertWow64FsRedirection(IntPtr ptr);
+    }
+}

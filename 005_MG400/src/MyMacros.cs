@@ -1,0 +1,18 @@
+using System.Collections;
+using System.Windows.Forms;
+using Basic;
+
+namespace MG400
+{
+    public struct MyMacros
+    {
+        public int ID;
+        public string Name;
+        public int OFFSet;
+        public int Thread;
+        /// <summary>
+        /// Struct copies share this list; a default instance leaves it null.
+        /// </summary>
+        public ArrayList data;
+    }
+}
