@@ -9,7 +9,7 @@ namespace IWshRuntimeLibrary
     /// Only the members used by Program are declared; the DispId values select the matching members
     /// of the COM shortcut object.
     /// </summary>
-    [ComImport, DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), TypeIdentifier]
+    [ComImport, DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
     public interface IWshShortcut
     {
         [DispId(0)]
