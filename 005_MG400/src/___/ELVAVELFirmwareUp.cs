@@ -333,9 +333,9 @@ namespace MG400.子界面
         }
         #endregion
         /// <summary>
-        /// HRESULT-style test: zero and positive values succeed, negatives fail.
+        /// IBootloader's codes: 0 succeeds, any other value fails.
         /// </summary>
-        private bool SUCCEEDED(int hr) { return (hr >= 0); }
+        private bool SUCCEEDED(int hr) { return (hr == 0); }
         #region 状态
         /// <summary>
         /// Switches from the prompt view to the progress view and disables both buttons while the

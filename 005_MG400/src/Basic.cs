@@ -1,0 +1,4 @@
+// MyMacros.cs names this namespace in a using; nothing in it is used.
+namespace Basic
+{
+}
