@@ -203,6 +203,7 @@ namespace FWUpdater
             if (Program.uFlag && (false == Program.bErrorFlag))
             {
                 SuccessBGD.Visibility = Visibility.Visible;
+                CreateShortcut();
             } 
         }
 
