@@ -58,7 +58,7 @@ namespace ElraTor
             SetDefaultDeviceAndVolume(micDevice);
 
             // 記錄新麥克風通知OSD建立
-            RalsaTia.getInstance().OutputLogStrA("New Microphone OSD");
+            AcLogger.getInstance().OutputLogStrA("New Microphone OSD");
         }
 
         // 初始化Timer和動畫的函數
@@ -240,7 +240,7 @@ namespace ElraTor
                 }
                 catch (Exception ex)
                 {
-                    RalsaTia.getInstance().OutputLogStrA("SetMicrophoneVolume error: " + ex.Message);
+                    AcLogger.getInstance().OutputLogStrA("SetMicrophoneVolume error: " + ex.Message);
                     return false;
                 }
             }
@@ -256,7 +256,7 @@ namespace ElraTor
 
             base.OnClosed(e);
 
-            RalsaTia.getInstance().OutputLogStrA("Microphone OSD close");
+            AcLogger.getInstance().OutputLogStrA("Microphone OSD close");
         }
 
         private void MuteButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -1,0 +1,27 @@
+namespace ElraTor.model
+{
+    /// <summary>
+    /// A device's kind, as config.ini names it under [ArmourySDK] DeviceType.
+    /// </summary>
+    public enum SdkDevType
+    {
+        NotSupport,
+        Mouse,
+        Keyboard,
+        Headset,
+        Earbuds,
+        Dongle
+    }
+
+    /// <summary>
+    /// How a device is connected: USB cable, Bluetooth, LE Audio or a dongle.
+    /// </summary>
+    public enum ModelConnMode
+    {
+        UNKNOWN,
+        USB,
+        BT,
+        LEAUDIO,
+        DG
+    }
+}
