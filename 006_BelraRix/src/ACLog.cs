@@ -14,6 +14,44 @@ namespace BelraRix
     /// </summary>
     public class ACLog
     {
+        public enum eLogType { LT_PLUGIN = 1 }
+
+        /// <summary>The command ids of /root/command_id (the README's command table).</summary>
+        public enum eCmdId
+        {
+            CID_PLUGIN_LAPTOP_BATTERY = 1,
+            CID_PLUGIN_AUDIO_SPECTRUM = 2,
+            CID_PLUGIN_AUDIO_SPECTRUM_RGB = 3,
+            CID_PLUGIN_AUDIO_SPECTRUM_M704 = 4,
+            CID_PLUGIN_SAVE_FONT_AS_IMG = 5,
+            CID_PLUGIN_SAVE_FONT_AS_IMG_RGB = 6,
+            CID_PLUGIN_SAVE_FONT_AS_IMG_M704 = 7,
+            CID_PLUGIN_CONVERT_IMAGE_TO_BINARY = 8,
+            CID_PLUGIN_CONVERT_IMAGE_TO_BINARY_RGB = 9,
+            CID_PLUGIN_CONVERT_IMAGE_TO_BINARY_RGB8x22 = 10,
+            CID_PLUGIN_CONVERT_IMAGE_TO_BINARY_M704 = 11,
+            CID_PLUGIN_WIN_NOTIFICATION = 12,
+            CID_PLUGIN_WIN_NOTIFICATION_RGB = 13,
+            CID_PLUGIN_WIN_NOTIFICATION_M704 = 14,
+            CID_PLUGIN_GET_MUSIC_INFO = 15,
+            CID_PLUGIN_GET_MUSIC_INFO_RGB = 16,
+            CID_PLUGIN_GET_MUSIC_INFO_M704 = 17
+        }
+
+        /// <summary>The device ids of /root/pid that get a larger drawing area.</summary>
+        public enum ePidDevice
+        {
+            PID_DEVICE_ORIGIN = 1,
+            PID_DEVICE_FOUR_ZONE = 2,
+            PID_DEVICE_ONE_ZONE = 3,
+            PID_DEVICE_RGB_ORIGIN = 4,
+            PID_DEVICE_RGB_FOUR_ZONE = 5,
+            PID_DEVICE_RGB_ONE_ZONE = 6,
+            PID_DEVICE_M704 = 7,
+            PID_DEVICE_M704_V2 = 8,
+            PID_DEVICE_M704_V3 = 9
+        }
+
         [DllImport("kernel32.dll", CallingConvention = CallingConvention.Winapi, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool FreeLibrary(IntPtr hModule);

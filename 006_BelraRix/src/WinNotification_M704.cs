@@ -55,6 +55,13 @@ namespace BelraRix
         }
 
         /// <summary>
+        /// For the other device families' notifiers, which keep their own instance.
+        /// </summary>
+        protected WinNotification_M704(bool bOtherFamily)
+        {
+        }
+
+        /// <summary>
         /// Fields whose element is missing or not a valid integer stay 0, and the serial becomes
         /// empty; malformed XML is logged and yields an object with whatever was read before the
         /// failure.

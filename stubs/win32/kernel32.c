@@ -292,3 +292,58 @@ void OutputDebugStringW(const uint16_t *message)
     OutputDebugStringA(s);
     free(s);
 }
+
+/* GetSystemPowerStatus from the kernel's power-supply class (the folder WIN32_POWER_SUPPLY
+ * names, else /sys/class/power_supply): a supply of type Battery gives the charge percent
+ * (capacity) and the flags (8 charging, else 1 high / 2 low / 4 critical by the charge; 128 no
+ * battery); one of type Mains gives ACLineStatus (online 0 or 1; 255 when there is none). */
+#include <dirent.h>
+
+struct SYSTEM_POWER_STATUS {
+    unsigned char ACLineStatus, BatteryFlag, BatteryLifePercent, SystemStatusFlag;
+    int BatteryLifeTime, BatteryFullLifeTime;
+};
+
+static int read_supply(const char *dir, const char *name, const char *file, char *out, size_t size)
+{
+    char path[4096];
+    FILE *f;
+    snprintf(path, sizeof path, "%s/%s/%s", dir, name, file);
+    if (!(f = fopen(path, "r")))
+        return 0;
+    if (!fgets(out, (int)size, f))
+        out[0] = 0;
+    fclose(f);
+    out[strcspn(out, "\n")] = 0;
+    return 1;
+}
+
+int GetSystemPowerStatus(struct SYSTEM_POWER_STATUS *status)
+{
+    const char *dir = getenv("WIN32_POWER_SUPPLY") ? getenv("WIN32_POWER_SUPPLY") : "/sys/class/power_supply";
+    DIR *d;
+    struct dirent *e;
+    char type[64], value[64];
+    status->ACLineStatus = 255;
+    status->BatteryFlag = 128;
+    status->BatteryLifePercent = 255;
+    status->SystemStatusFlag = 0;
+    status->BatteryLifeTime = status->BatteryFullLifeTime = -1;
+    if (!(d = opendir(dir)))
+        return 1;
+    while ((e = readdir(d))) {
+        if (e->d_name[0] == '.' || !read_supply(dir, e->d_name, "type", type, sizeof type))
+            continue;
+        if (!strcmp(type, "Mains") && read_supply(dir, e->d_name, "online", value, sizeof value))
+            status->ACLineStatus = atoi(value) ? 1 : 0;
+        if (!strcmp(type, "Battery") && read_supply(dir, e->d_name, "capacity", value, sizeof value)) {
+            int percent = atoi(value);
+            status->BatteryLifePercent = (unsigned char)percent;
+            status->BatteryFlag = percent > 66 ? 1 : percent > 5 ? (percent < 33 ? 2 : 0) : 4;
+            if (read_supply(dir, e->d_name, "status", value, sizeof value) && !strcmp(value, "Charging"))
+                status->BatteryFlag |= 8;
+        }
+    }
+    closedir(d);
+    return 1;
+}
