@@ -1491,9 +1491,7 @@ namespace MG400
             MyLight.SetAttribute("MyLightBreather", Ledentity.LightBreather.ToString());
             MyLight.SetAttribute("BreatherFrame", Ledentity.BreatherFrame.ToString());
             MyLight.SetAttribute("ColorCycleFrame", Ledentity.ColorCycleFrame.ToString());
-            // customerFrame is written from ColorCycleFrame, and the readers also fill
-            // customerFrame from the ColorCycleFrame attribute, so the two always match.
-            MyLight.SetAttribute("customerFrame", Ledentity.ColorCycleFrame.ToString());
+            MyLight.SetAttribute("customerFrame", Ledentity.customerFrame.ToString());
             MyLight.SetAttribute("CustomizeColorIndex", Ledentity.CustomizeColorIndex.ToString());
             MyLight.InnerText = colorbuf.Trim();
             // Append errors are swallowed, but Save still runs.
@@ -1555,7 +1553,7 @@ namespace MG400
                         MyLight.Attributes["MyLightBreather"].Value = Ledentity.LightBreather.ToString();
                         MyLight.Attributes["BreatherFrame"].Value = Ledentity.BreatherFrame.ToString();
                         MyLight.Attributes["ColorCycleFrame"].Value = Ledentity.ColorCycleFrame.ToString();
-                        MyLight.Attributes["customerFrame"].Value = Ledentity.ColorCycleFrame.ToString();
+                        MyLight.Attributes["customerFrame"].Value = Ledentity.customerFrame.ToString();
                         MyLight.Attributes["CustomizeColorIndex"].Value = Ledentity.CustomizeColorIndex.ToString();
                         MyLight.InnerText = colorbuff.Trim();
                     }
@@ -1640,7 +1638,7 @@ namespace MG400
                 MyLightTwo.SetAttribute("MyLightBreather", Ledentity.LightBreather.ToString());
                 MyLightTwo.SetAttribute("BreatherFrame", Ledentity.BreatherFrame.ToString());
                 MyLightTwo.SetAttribute("ColorCycleFrame", Ledentity.ColorCycleFrame.ToString());
-                MyLightTwo.SetAttribute("customerFrame", Ledentity.ColorCycleFrame.ToString());
+                MyLightTwo.SetAttribute("customerFrame", Ledentity.customerFrame.ToString());
                 MyLightTwo.SetAttribute("CustomizeColorIndex", Ledentity.CustomizeColorIndex.ToString());
                 MyLightTwo.InnerText = colorbuff.Trim();
                 xmlDocReadXml.DocumentElement.AppendChild(MyLightTwo);
@@ -1662,7 +1660,7 @@ namespace MG400
                         MyLight.Attributes["MyLightBreather"].Value = Ledentity.LightBreather.ToString();
                         MyLight.Attributes["BreatherFrame"].Value = Ledentity.BreatherFrame.ToString();
                         MyLight.Attributes["ColorCycleFrame"].Value = Ledentity.ColorCycleFrame.ToString();
-                        MyLight.Attributes["customerFrame"].Value = Ledentity.ColorCycleFrame.ToString();
+                        MyLight.Attributes["customerFrame"].Value = Ledentity.customerFrame.ToString();
                         MyLight.Attributes["CustomizeColorIndex"].Value = Ledentity.CustomizeColorIndex.ToString();
                         MyLight.Attributes["ColorIndex"].Value = Ledentity.ColorIndex.ToString();
                         MyLight.InnerText = colorbuff.Trim();
@@ -1801,7 +1799,7 @@ namespace MG400
                 MyLightTwo.SetAttribute("MyLightBreather", Ledentity.LightBreather.ToString());
                 MyLightTwo.SetAttribute("BreatherFrame", Ledentity.BreatherFrame.ToString());
                 MyLightTwo.SetAttribute("ColorCycleFrame", Ledentity.ColorCycleFrame.ToString());
-                MyLightTwo.SetAttribute("customerFrame", Ledentity.ColorCycleFrame.ToString());
+                MyLightTwo.SetAttribute("customerFrame", Ledentity.customerFrame.ToString());
                 MyLightTwo.SetAttribute("CustomizeColorIndex", Ledentity.CustomizeColorIndex.ToString());
                 MyLightTwo.InnerText = colorbuff.Trim();
                 xmlDocReadXml.DocumentElement.AppendChild(MyLightTwo);
@@ -1823,7 +1821,7 @@ namespace MG400
                         MyLight.Attributes["MyLightBreather"].Value = Ledentity.LightBreather.ToString();
                         MyLight.Attributes["BreatherFrame"].Value = Ledentity.BreatherFrame.ToString();
                         MyLight.Attributes["ColorCycleFrame"].Value = Ledentity.ColorCycleFrame.ToString();
-                        MyLight.Attributes["customerFrame"].Value = Ledentity.ColorCycleFrame.ToString();
+                        MyLight.Attributes["customerFrame"].Value = Ledentity.customerFrame.ToString();
                         MyLight.Attributes["CustomizeColorIndex"].Value = Ledentity.CustomizeColorIndex.ToString();
                         MyLight.Attributes["ColorIndex"].Value = Ledentity.ColorIndex.ToString();
                         MyLight.InnerText = colorbuff.Trim();
@@ -2354,29 +2352,15 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    // Mode text must be one of the four fixed labels. Anything else leaves
+                    // Mode text is the LightMode name the writers store. Anything else leaves
                     // MyLEDentity's default mode.
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
-                    {
-                        case "关闭":
-                            MyLEDentity.Mode = LEDentity.LightMode.Off;
-                            break;
-                        case "常亮":
-                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
-                            break;
-                        case "呼吸":
-                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
-                            break;
-                        case "七彩循环":
-                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
-                            break;
-                    }
+                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);
                     MyLEDentity.BreatherFrame = Convert.ToInt32(LedNode.Attributes["BreatherFrame"].Value);
                     MyLEDentity.ColorCycleFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
-                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
+                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["customerFrame"].Value);
                     MyLEDentity.CustomizeColorIndex = Convert.ToInt32(LedNode.Attributes["CustomizeColorIndex"].Value);
                     String[] value = LedNode.InnerText.Split(' ');
                     // byte.Parse requires every part to be 0–255. Empty text or double spaces
@@ -2515,27 +2499,13 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
-                    {
-                        case "关闭":
-                            MyLEDentity.Mode = LEDentity.LightMode.Off;
-                            break;
-                        case "常亮":
-                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
-                            break;
-                        case "呼吸":
-                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
-                            break;
-                        case "七彩循环":
-                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
-                            break;
-                    }
+                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);
                     MyLEDentity.BreatherFrame = Convert.ToInt32(LedNode.Attributes["BreatherFrame"].Value);
                     MyLEDentity.ColorCycleFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
-                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
+                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["customerFrame"].Value);
                     MyLEDentity.CustomizeColorIndex = Convert.ToInt32(LedNode.Attributes["CustomizeColorIndex"].Value);
                     String[] value = LedNode.InnerText.Split(' ');
                     MyLEDentity.ColorBuff = Array.ConvertAll<string, byte>(value, s => byte.Parse(s));
@@ -2709,27 +2679,13 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
-                    {
-                        case "关闭":
-                            MyLEDentity.Mode = LEDentity.LightMode.Off;
-                            break;
-                        case "常亮":
-                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
-                            break;
-                        case "呼吸":
-                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
-                            break;
-                        case "七彩循环":
-                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
-                            break;
-                    }
+                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);
                     MyLEDentity.BreatherFrame = Convert.ToInt32(LedNode.Attributes["BreatherFrame"].Value);
                     MyLEDentity.ColorCycleFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
-                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["ColorCycleFrame"].Value);
+                    MyLEDentity.customerFrame = Convert.ToInt32(LedNode.Attributes["customerFrame"].Value);
                     MyLEDentity.CustomizeColorIndex = Convert.ToInt32(LedNode.Attributes["CustomizeColorIndex"].Value);
                     String[] value = LedNode.InnerText.Split(' ');
                     MyLEDentity.ColorBuff = Array.ConvertAll<string, byte>(value, s => byte.Parse(s));
