@@ -50,10 +50,7 @@ namespace BelraRix
             try
             {
                 var doc = ReplyXml.Load(strXml);
-                ReplyXml.ReadInt(doc, "command_id", ref xmlInfo.iCmdId);
-                ReplyXml.ReadInt(doc, "vid", ref xmlInfo.iVid);
-                ReplyXml.ReadInt(doc, "pid", ref xmlInfo.iPid);
-                xmlInfo.strDeviceSN = ReplyXml.ReadText(doc, "device_sn");
+                ReplyXml.ReadHeader(doc, ref xmlInfo.iCmdId, ref xmlInfo.iVid, ref xmlInfo.iPid, out xmlInfo.strDeviceSN);
                 xmlInfo.strFilePath = ReplyXml.ReadText(doc, "image_path");
             }
             catch (Exception e)

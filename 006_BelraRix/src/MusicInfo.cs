@@ -59,10 +59,7 @@ namespace BelraRix
             try
             {
                 var doc = ReplyXml.Load(strXml);
-                ReplyXml.ReadInt(doc, "command_id", ref xmlInfo.iCmdId);
-                ReplyXml.ReadInt(doc, "vid", ref xmlInfo.iVid);
-                ReplyXml.ReadInt(doc, "pid", ref xmlInfo.iPid);
-                xmlInfo.strDeviceSN = ReplyXml.ReadText(doc, "device_sn");
+                ReplyXml.ReadHeader(doc, ref xmlInfo.iCmdId, ref xmlInfo.iVid, ref xmlInfo.iPid, out xmlInfo.strDeviceSN);
                 xmlInfo.strFontName = ReplyXml.ReadText(doc, "font_name");
                 ReplyXml.ReadInt(doc, "font_size", ref xmlInfo.iFontSize);
                 ReplyXml.ReadInt(doc, "image_width", ref xmlInfo.iImageWidth);

@@ -20,6 +20,15 @@ namespace BelraRix
             return doc;
         }
 
+        /// <summary>The command id, vid, pid and device serial every command carries.</summary>
+        public static void ReadHeader(XmlDocument doc, ref int iCmdId, ref int iVid, ref int iPid, out string strDeviceSN)
+        {
+            ReadInt(doc, "command_id", ref iCmdId);
+            ReadInt(doc, "vid", ref iVid);
+            ReadInt(doc, "pid", ref iPid);
+            strDeviceSN = ReadText(doc, "device_sn");
+        }
+
         public static void ReadInt(XmlDocument doc, string strName, ref int iValue)
         {
             XmlNode node = doc.SelectSingleNode("/root/" + strName);

@@ -63,10 +63,7 @@ namespace BelraRix
             try
             {
                 var doc = ReplyXml.Load(strXml);
-                ReplyXml.ReadInt(doc, "command_id", ref xmlInfo.iCmdId);
-                ReplyXml.ReadInt(doc, "vid", ref xmlInfo.iVid);
-                ReplyXml.ReadInt(doc, "pid", ref xmlInfo.iPid);
-                xmlInfo.strDeviceSN = ReplyXml.ReadText(doc, "device_sn");
+                ReplyXml.ReadHeader(doc, ref xmlInfo.iCmdId, ref xmlInfo.iVid, ref xmlInfo.iPid, out xmlInfo.strDeviceSN);
                 xmlInfo.strText = ReplyXml.ReadText(doc, "text");
                 xmlInfo.strFontName = ReplyXml.ReadText(doc, "font_name");
                 ReplyXml.ReadInt(doc, "font_size", ref xmlInfo.iFontSize);
