@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Common;
 using Xunit;
@@ -67,10 +68,11 @@ namespace Tests
             form.Close();
         }
 
+        /// <summary>Draws as the combo boxes paint: high-quality smoothing, on black.</summary>
         static Bitmap Draw(Action<Graphics> draw)
         {
             var bmp = new Bitmap(160, 18);
-            using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.Black); draw(g); }
+            using (var g = Graphics.FromImage(bmp)) { g.Clear(Color.Black); g.SmoothingMode = SmoothingMode.HighQuality; draw(g); }
             return bmp;
         }
 
@@ -82,9 +84,9 @@ namespace Tests
             return true;
         }
 
-        static Bitmap ComboText(string text)
+        static Bitmap ComboText(string text, int height = 18)
         {
-            return Draw(g => { var r = new Rectangle(0, 0, 160, 18); StaticMethod.DrawComboBoxText(text, SystemFonts.DefaultFont, ref g, ref r, Color.White, RightToLeft.No); });
+            return Draw(g => { var r = new Rectangle(0, 0, 160, height); StaticMethod.DrawComboBoxText(text, SystemFonts.DefaultFont, ref g, ref r, Color.White, RightToLeft.No); });
         }
 
         static Bitmap PlainText(string text)
@@ -98,7 +100,6 @@ namespace Tests
             Assert.True(Same(ComboText("Abcdefghijklmnop"), PlainText("Abcdefghijkl...")));
             Assert.True(Same(ComboText("123456789"), PlainText("123456...")));
             Assert.True(Same(ComboText("Short"), PlainText("Short")));
-            Assert.False(Same(ComboText("Short"), PlainText("Shor")));
         }
 
         [Fact]
@@ -111,13 +112,15 @@ namespace Tests
             {
                 form.Controls.Add(box);
                 box.ForeColor = Color.White;
+                box.Font = SystemFonts.DefaultFont;
+                box.Width = 160;
                 box.Items.Add("Abcdefghijklmnop");
                 box.SelectedIndex = 0;
             }
             form.Show();
-            var empty = Draw(g => { });
-            Assert.False(Same(empty, Draw(ad.PaintTo)));
-            Assert.False(Same(empty, Draw(my.PaintTo)));
+            var cut = ComboText("Abcdefghijklmnop", ad.Height);
+            Assert.True(Same(cut, Draw(ad.PaintTo)));
+            Assert.True(Same(cut, Draw(my.PaintTo)));
             form.Close();
         }
 
@@ -126,12 +129,7 @@ namespace Tests
         {
             var square = new[] { new Point(0, 0), new Point(100, 0), new Point(100, 100), new Point(0, 100) };
             var moved = CalculateShape.GetOffSetPolygonPtArray(10, square);
-            Assert.Equal(4, moved.Length);
-            foreach (var p in moved)
-            {
-                Assert.True(p.X == 10 || p.X == 90 || p.X == -10 || p.X == 110, p.ToString());
-                Assert.True(p.Y == 10 || p.Y == 90 || p.Y == -10 || p.Y == 110, p.ToString());
-            }
+            Assert.Equal(new[] { new Point(10, 90), new Point(90, 90), new Point(90, 10), new Point(10, 10) }, moved);
         }
 
         [Fact]

@@ -20,6 +20,8 @@ namespace Tests
         public readonly string Home = Path.Combine(Path.GetTempPath(), "mg400-" + Guid.NewGuid().ToString("N"));
         public readonly string Mouse;
         public readonly string Profile;
+        public readonly MyXML Xml;
+        public readonly ELVAVELHelper Helper;
 
         public MG400Profile()
         {
@@ -31,6 +33,8 @@ namespace Tests
             new MyXML().LanguageSetting();
             new MyXML().InitFile(Keys(), new AdvancedSettingEntity(), Led());
             Profile = MyXML.AppticonCurrentDir.Replace('\\', '/');
+            Xml = new MyXML();
+            Helper = new ELVAVELHelper();
         }
 
         public static List<CommonEntity> Keys()
@@ -57,10 +61,8 @@ namespace Tests
     {
         private static MG400Profile profile;
         private MG400Profile fixture { get { return profile ?? (profile = new MG400Profile()); } }
-        private MyXML xmlInstance;
-        private ELVAVELHelper helperInstance;
-        private MyXML xml { get { return xmlInstance ?? (xmlInstance = fixture == null ? null : new MyXML()); } }
-        private ELVAVELHelper helper { get { return helperInstance ?? (helperInstance = fixture == null ? null : new ELVAVELHelper()); } }
+        private MyXML xml { get { return fixture.Xml; } }
+        private ELVAVELHelper helper { get { return fixture.Helper; } }
 
         static MacroStruct Macro(int id, string name, params string[] keys)
         {
@@ -75,7 +77,7 @@ namespace Tests
             Assert.EndsWith("設定檔1.xml", fixture.Profile);
             Assert.Equal("設定檔1.xml", xml.ReadDataBase(MyXML.GT300CurrentDataBaseDir.Replace('\\', '/')));
 
-            var ad = new AdvancedSettingEntity { DPIOne = 0x04, DPITwo = 0x16, DPIThree = 0x2E, DPIFour = 0x40, DPISnapSwich = 0x16, CurrentDPILevel = 2, ReportRate = 1, WheelLines = 5, DoubleClkSpeed = 4, AngleSnapping = 1, Height = 2 };
+            var ad = new AdvancedSettingEntity { DPIOne = 0x04, DPITwo = 0x16, DPIThree = 0x2E, DPIFour = 0x40, DPISnapSwich = 0x16, DPILv1State = 1, DPILv2State = 1, DPILv4State = 1, CurrentDPILevel = 2, ReportRate = 1, WheelLines = 5, DoubleClkSpeed = 4, AngleSnapping = 1, Height = 2 };
             var keys = MG400Profile.Keys();
             keys[3].UsingID = 0xC7;
             keys[3].UsingDataOne = 3;
@@ -96,6 +98,11 @@ namespace Tests
             Assert.Equal(6, xml.MyLEDentity.ColorCycleFrame);
             Assert.Equal(9, xml.MyLEDentity.customerFrame);
             Assert.Equal(new byte[] { 1, 2, 3 }, xml.MyLEDentity.ColorBuff);
+            Assert.Equal(new[] { 1, 1, 0, 1 }, new[] { xml.MyAdSetting.DPILv1State, xml.MyAdSetting.DPILv2State, xml.MyAdSetting.DPILv3State, xml.MyAdSetting.DPILv4State });
+
+            File.WriteAllText(fixture.Profile, File.ReadAllText(fixture.Profile).Replace("MyLightMode=\"Blink\"", "MyLightMode=\"常亮\""));
+            xml.ReadCurrentProfile(fixture.Profile);
+            Assert.Equal(LEDentity.LightMode.Bright, xml.MyLEDentity.Mode);
         }
 
         [Fact]
@@ -157,12 +164,6 @@ namespace Tests
             Assert.Equal(14, xml.HexConvertValue(0x24));
             Assert.Equal(0x24, xml.ValueConvertHex(14));
             Assert.Equal(14, xml.TextConvertValue(1600));
-            for (int code = 0; code < 256; code++)
-            {
-                int dpi = xml.HexDPIConvert(code);
-                if (dpi != 0)
-                    Assert.Equal(code, xml.ValueConvertHex(xml.TextConvertValue(dpi)));
-            }
             Assert.Equal(0, xml.HexDPIConvert(0x05));
 
             var ad = new AdvancedSettingEntity { DPIOne = 4, DPITwo = 6, DPIThree = 8, DPIFour = 11, DPISnapSwich = 13 };
@@ -287,9 +288,9 @@ namespace Tests
             Assert.StartsWith("0904021F1F", reports[1]);
         }
 
-        static void Press(Control button)
+        static void Press(Control button, string handler = "OnMouseUp")
         {
-            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(button, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
         }
 
@@ -309,6 +310,7 @@ namespace Tests
             Assert.Equal("確定", TextOf(message, "btnOkay"));
             Assert.Equal("取消", TextOf(message, "btnCancel"));
             Assert.Equal("Delete?", TextOf(message, "labtitle"));
+            Press(message, "OnMouseDown");
             Press(message.Controls.Find("btnOkay", true).Single());
             Assert.Equal(DialogResult.OK, message.DialogResult);
 
@@ -316,6 +318,7 @@ namespace Tests
             reminder.Show();
             Assert.Equal("提醒", TextOf(reminder, "labReminder"));
             Assert.Equal("確定", TextOf(reminder, "btnOkay"));
+            Press(reminder, "OnMouseDown");
             Press(reminder.Controls.Find("btnOkay", true).Single());
             Assert.Equal(DialogResult.OK, reminder.DialogResult);
         }

@@ -1592,7 +1592,7 @@ namespace MG400
                 // NullReferenceException otherwise. AngleSnapping and LiftHeight are not touched;
                 // SaveAdvanced writes those.
                 xn.SelectSingleNode("DPIData").InnerText = DPIstring;
-                xn.SelectSingleNode("DPIData").Attributes["DPIState"].Value = (AdSetting.DPILv1State + AdSetting.DPILv2State + AdSetting.DPILv3State + AdSetting.DPILv4State).ToString();
+                xn.SelectSingleNode("DPIData").Attributes["DPIState"].Value = (AdSetting.DPILv1State + AdSetting.DPILv2State * 2 + AdSetting.DPILv3State * 4 + AdSetting.DPILv4State * 8).ToString();
                 xn.SelectSingleNode("DPILevel").InnerText = AdSetting.CurrentDPILevel.ToString();
                 xn.SelectSingleNode("RPLevel").InnerText = AdSetting.ReportRate.ToString();
                 xn.SelectSingleNode("WheelLines").InnerText = AdSetting.WheelLines.ToString();
@@ -2352,9 +2352,26 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    // Mode text is the LightMode name the writers store. Anything else leaves
-                    // MyLEDentity's default mode.
-                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                    // Mode text is one of the four old labels or the LightMode name the writers
+                    // store. Anything else leaves MyLEDentity's default mode.
+                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    {
+                        case "关闭":
+                            MyLEDentity.Mode = LEDentity.LightMode.Off;
+                            break;
+                        case "常亮":
+                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
+                            break;
+                        case "呼吸":
+                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
+                            break;
+                        case "七彩循环":
+                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
+                            break;
+                        default:
+                            Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                            break;
+                    }
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);
@@ -2499,7 +2516,24 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    {
+                        case "关闭":
+                            MyLEDentity.Mode = LEDentity.LightMode.Off;
+                            break;
+                        case "常亮":
+                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
+                            break;
+                        case "呼吸":
+                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
+                            break;
+                        case "七彩循环":
+                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
+                            break;
+                        default:
+                            Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                            break;
+                    }
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);
@@ -2679,7 +2713,24 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    {
+                        case "关闭":
+                            MyLEDentity.Mode = LEDentity.LightMode.Off;
+                            break;
+                        case "常亮":
+                            MyLEDentity.Mode = LEDentity.LightMode.Bright;
+                            break;
+                        case "呼吸":
+                            MyLEDentity.Mode = LEDentity.LightMode.Blink;
+                            break;
+                        case "七彩循环":
+                            MyLEDentity.Mode = LEDentity.LightMode.CircleCircle;
+                            break;
+                        default:
+                            Enum.TryParse(LedNode.Attributes["MyLightMode"].Value, out MyLEDentity.Mode);
+                            break;
+                    }
                     MyLEDentity.ModeIndex = Convert.ToInt32(LedNode.Attributes["MyLightIndex"].Value);
                     MyLEDentity.ColorIndex = Convert.ToInt32(LedNode.Attributes["ColorIndex"].Value);
                     MyLEDentity.LightBreather = Convert.ToInt32(LedNode.Attributes["MyLightBreather"].Value);

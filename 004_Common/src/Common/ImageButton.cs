@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -8,7 +7,7 @@ namespace Common
     /// A picture button: shows NormalImage, HoverImage while hovered and DownImage while pressed
     /// (the swap of PictureBoxEx), with its Text drawn centred over the image.
     /// </summary>
-    public class ImageButton : PictureBoxEx, IButtonControl
+    public class ImageButton : PictureBoxEx
     {
         public int action;
         public string DefaultName;
@@ -24,15 +23,6 @@ namespace Common
         {
             get { return base.Text; }
             set { base.Text = value; Invalidate(); }
-        }
-
-        public void NotifyDefault(bool value)
-        {
-        }
-
-        public void PerformClick()
-        {
-            OnClick(EventArgs.Empty);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
