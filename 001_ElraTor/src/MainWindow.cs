@@ -8,10 +8,11 @@ using System.Windows;
 namespace ElraTor
 {
     /// <summary>
-    /// The tray program's window. It starts the parts that run for the program's life: the
-    /// websocket client to the launcher, whose messages with a "title" ask for a toast; the unify
-    /// device detector, whose whitelisted, supported devices are reported to the launcher; and the
-    /// microphone OSD, opened by the default microphone's own volume or mute notification.
+    /// The program's window. It starts the parts that run for the program's life: the websocket
+    /// client to the launcher, whose messages with a "title" ask for a toast; the unify device
+    /// detector, whose whitelisted, supported devices are reported to the launcher each time the
+    /// link opens; and the microphone OSD, opened by the default communications microphone's own
+    /// volume or mute notification.
     /// </summary>
     public class MainWindow : Window
     {
@@ -31,11 +32,10 @@ namespace ElraTor
         {
             this.isMaOnlyMode = isMaOnlyMode;
             webSocketService.OnMessageReceived += WebSocket_MessageReceived;
-            new Thread(webSocketService.CreateWebSocketService) { IsBackground = true }.Start();
-
+            webSocketService.OnOpened += () => UnifyDetector.DetectedUnifyDgProcess(false);
             UnifyDetector.UpdateUnifyDongleWhiteTable();
             UnifyDetector.InitUnifyDeviceDetector(UnifyDevice_Changed);
-            UnifyDetector.DetectedUnifyDgProcess(false);
+            new Thread(webSocketService.CreateWebSocketService) { IsBackground = true }.Start();
 
             try
             {

@@ -67,6 +67,7 @@ namespace ElraTor
             ws.OnOpen += (sender, e) =>
             {
                 AcLogger.getInstance().OutputLogStrA("[OnOpen]");
+                OnOpened?.Invoke();
             };
             ws.OnError += (sender, e) =>
             {
@@ -91,6 +92,7 @@ namespace ElraTor
         }
 
         public event Action<string> OnMessageReceived;
+        public event Action OnOpened;
 
         private void OnMessage(string msg)
         {

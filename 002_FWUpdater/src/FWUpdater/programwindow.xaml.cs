@@ -66,8 +66,8 @@ namespace FWUpdater
             {
                 TxtGadgetName.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "{0} Installer").Replace("{0}", _ACModelName);
                 InfoBGD_Content.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Install {0} app to set device configurations.").Replace("{0}", _ACModelName); ;
-                // The version replaces {0} only if the localized text contains that placeholder.
-                InfoBGD_Status.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Version: v").Replace("{0}", sVersion.ToString()); 
+                // The version takes the place of {0}, in the English text as in a translation.
+                InfoBGD_Status.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Version: v{0}").Replace("{0}", sVersion.ToString()); 
                 InfoBGD_BtnClose.Content = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Cancel"); 
                 InfoBGD_BtnStart.Content = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Install"); 
                 // This copies the text set just above, so it must stay after that line.
