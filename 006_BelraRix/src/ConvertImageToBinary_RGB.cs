@@ -8,7 +8,7 @@ using System.Threading;
 namespace BelraRix
 {
     /// <summary>
-    /// Converts an image or GIF for the RGB devices (also for the RGB 8x22 command): temp.bin holds
+    /// Converts an image or GIF for the RGB devices (also for the RGB 8x22 command): temp_rgb.bin holds
     /// the header of the grey converters (01 00 E8 03 for one frame; for an animated GIF the frame
     /// count and each frame's duration in ms, two bytes each, low byte first) and then, frame after
     /// frame, the pixels row by row from the top, three bytes each: red, green, blue.

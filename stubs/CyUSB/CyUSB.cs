@@ -161,13 +161,12 @@ namespace CyUSB
     /// <summary>
     /// What the simulated devices do with the data they are sent.
     /// A mouse in application firmware: the report 11 AA BB makes it re-appear as its bootloader,
-    /// the folder named in its file "reappear" (default HID_0B05_1A2B); every report it takes is
-    /// appended as hex to its file "reports".
+    /// the folder HID_0B05_1A2B; every report it takes is appended as hex to its file "reports".
     /// The bootloader takes the .dld records FF38 (enter, 8-byte key), FF39 (key, 2-byte block
     /// number, 64 data bytes, 2 checksum bytes, the first the low byte of the data's sum) and FF3B
-    /// (exit, key), arriving whole or in report-sized pieces. The key must equal its file "key"
-    /// (hex) where there is one. Each record is answered with one status byte: 01 done, 02 wrong
-    /// key, 04 wrong checksum, 08 unknown record. Written blocks land in its file "flash.bin" at
+    /// (exit, key), arriving whole or in report-sized pieces. The key the enter record brings is
+    /// the one the others must carry. Each record is answered with one status byte: 01 done, 02
+    /// wrong key, 04 wrong checksum, 08 unknown record. Written blocks land in its file "flash.bin" at
     /// block number x 64. After FF3B it re-appears as the mouse it was.
     /// </summary>
     internal static class SimDevice
@@ -207,7 +206,7 @@ namespace CyUSB
             {
                 File.AppendAllText(System.IO.Path.Combine(path, "reports"), BitConverter.ToString(buf, offset, len).Replace("-", "") + "\n");
                 if (buf[offset] == 0x11 && buf[offset + 1] == 0xAA && buf[offset + 2] == 0xBB)
-                    Reappear(path, ReadOr(path, "reappear", "HID_0B05_1A2B"));
+                    Reappear(path, "HID_0B05_1A2B");
                 return true;
             }
             State s = StateOf(path);
@@ -242,11 +241,8 @@ namespace CyUSB
                 return BAD_RECORD;
             byte[] key = new byte[8];
             Array.Copy(r, 2, key, 0, 8);
-            string expected = ReadOr(path, "key", null);
             if (r[1] == 0x38)
             {
-                if (expected != null && expected != BitConverter.ToString(key).Replace("-", ""))
-                    return BAD_KEY;
                 s.Key = key;
                 return OK;
             }

@@ -3,6 +3,7 @@
 // from files a run or a test sets: WINRT_NOTIFICATIONS names a file with one toast a line,
 // "AppUserModelId|DisplayName|Id", created when the file was last written; WINRT_MEDIA names a
 // file whose first line is the playing title and second line its artist (no file: nothing plays).
+// The listener's RequestAccessAsync always answers Allowed.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,8 @@
-/* Stand-in for the fan-control DLL that part 003's Fan loads (DIP4FanAction.dll under
- * ProgramFiles(x86)): the cdecl exports Startup, LoadProfile, Cleanup, EnterNormalMode and
- * LeaveNormalMode, each taking a char* (which may be NULL). Each call is appended as
- * "Name argument" to DIP4FanAction.log beside this library, so the loaded profile can be read. */
+/* Stand-in for the fan-control DLL that part 003's Fan loads (the file that ends Fan's
+ * m_strDllDir, under ProgramFiles(x86)): the cdecl exports Startup, LoadProfile, Cleanup,
+ * EnterNormalMode and LeaveNormalMode, each taking a char* (which may be NULL). Each call is
+ * appended as "Name argument" to a .log file of the same name beside this library, so the
+ * loaded profile can be read. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdio.h>

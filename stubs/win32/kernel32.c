@@ -286,13 +286,6 @@ void OutputDebugStringA(const char *message)
     fprintf(stderr, "%s\n", message ? message : "");
 }
 
-void OutputDebugStringW(const uint16_t *message)
-{
-    char *s = to_utf8(message);
-    OutputDebugStringA(s);
-    free(s);
-}
-
 /* GetSystemPowerStatus from the kernel's power-supply class (the folder WIN32_POWER_SUPPLY
  * names, else /sys/class/power_supply): a supply of type Battery gives the charge percent
  * (capacity) and the flags (8 charging, else 1 high / 2 low / 4 critical by the charge; 128 no
@@ -339,7 +332,7 @@ int GetSystemPowerStatus(struct SYSTEM_POWER_STATUS *status)
         if (!strcmp(type, "Battery") && read_supply(dir, e->d_name, "capacity", value, sizeof value)) {
             int percent = atoi(value);
             status->BatteryLifePercent = (unsigned char)percent;
-            status->BatteryFlag = percent > 66 ? 1 : percent > 5 ? (percent < 33 ? 2 : 0) : 4;
+            status->BatteryFlag = percent > 66 ? 1 : percent >= 5 ? (percent < 33 ? 2 : 0) : 4;
             if (read_supply(dir, e->d_name, "status", value, sizeof value) && !strcmp(value, "Charging"))
                 status->BatteryFlag |= 8;
         }

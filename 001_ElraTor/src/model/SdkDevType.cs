@@ -1,7 +1,8 @@
 namespace ElraTor.model
 {
     /// <summary>
-    /// A device's kind, as config.ini names it under [ArmourySDK] DeviceType.
+    /// A device's kind, as config.ini names it under the section and key that
+    /// Utilities.GetModelType reads.
     /// </summary>
     public enum SdkDevType
     {
