@@ -24,7 +24,8 @@ namespace ElraTor
 
         /// <summary>
         /// Set when the panel writes the slider itself, so the next ValueChanged is taken as an
-        /// outside change and is not written back to the device; it is cleared by that handler.
+        /// outside change and is not written back to the device; it is cleared by that handler,
+        /// or right after the write when the level was unchanged.
         /// </summary>
         private bool isOSUpdate = false;
         private readonly object volumeLock = new object();
@@ -47,8 +48,8 @@ namespace ElraTor
 
             // Centres on the work area's width and sits 10 units above its bottom edge; the work
             // area excludes the taskbar.
-            this.Left = (workingArea.Width - this.Width) / 2;
-            this.Top = (workingArea.Height - this.Height) - 10;
+            this.Left = workingArea.Left + (workingArea.Width - this.Width) / 2;
+            this.Top = workingArea.Top + (workingArea.Height - this.Height) - 10;
 
             Topmost = true;
 
@@ -142,9 +143,10 @@ namespace ElraTor
             this.Dispatcher.Invoke(() =>
             {
                 isOSUpdate = true;
-                // If the level is unchanged the slider raises no ValueChanged and isOSUpdate stays
-                // set, so the next user drag can be ignored once.
+                // If the level is unchanged the slider raises no ValueChanged, so the flag is
+                // cleared here too and the next user drag is still written to the device.
                 VolumeSlider.Value = GetMicrophoneVolume();
+                isOSUpdate = false;
 
                 if (AudioEndpoint_isMuted() == true)
                 {

@@ -29,10 +29,11 @@ namespace ElraTor
 			{
 				IniFile nativeConfig = new IniFile($"{Utilities.acInstallPath}\\resources\\app.asar.unpacked\\node_modules\\ac_node_addon\\build\\Release\\config.ini");
 				var count = nativeConfig.GetValue("UnifyDongle", "Count");
-				// The table is cleared before Count is parsed. A missing or non-numeric Count
-				// therefore leaves it empty, without the built-in "6862".
+				// Count is parsed before the table is cleared, so a missing or non-numeric Count
+				// keeps the built-in "6862".
+				int total = int.Parse(count);
 				UnifyDongleWhiteTable.Clear();
-				for (int i = 0; i < int.Parse(count) ; ++i)
+				for (int i = 0; i < total ; ++i)
 				{
 					var modelName = nativeConfig.GetValue("UnifyDongle", $"{i}");
 					// Duplicate names collapse in the HashSet.

@@ -88,7 +88,7 @@ namespace ElraTor
             {
                 return value;
             }
-            return @"C:\Program Files(x86)\ASUS\ArmouryDevice";
+            return @"C:\Program Files (x86)\ASUS\ArmouryDevice";
         }
 
         public static SdkDevType GetModelType(string modelNum)
@@ -198,8 +198,8 @@ namespace ElraTor
         public static string GetSubStringBefore(string str, string subStr)
         {
             int index = str.IndexOf(subStr);
-            // A match at position 0 is treated like no match and returns str unchanged.
-            if (index > 0)
+            // No match returns str unchanged; a match at position 0 gives an empty prefix.
+            if (index >= 0)
             {
                 return str.Substring(0, index);
             }
@@ -208,9 +208,9 @@ namespace ElraTor
         public static string GetSubStringAfter(string str, string subStr)
         {
             int index = str.IndexOf(subStr);
-            if (index > 0)
+            if (index >= 0)
             {
-                // As above, a match at position 0 returns str unchanged.
+                // As above, no match returns str unchanged.
                 return str.Substring(index + subStr.Length);
             }
             return str;

@@ -138,8 +138,8 @@ namespace ElraTor
         private void SetWindowLocation()
         {
             var workArea = SystemParameters.WorkArea;
-            this.Left = workArea.Width - this.Width - 8;
-            this.Top = workArea.Height - this.Height - 8;
+            this.Left = workArea.Right - this.Width - 8;
+            this.Top = workArea.Bottom - this.Height - 8;
             this.Topmost = true;
         }
 
