@@ -130,6 +130,18 @@ namespace Tests
             var square = new[] { new Point(0, 0), new Point(100, 0), new Point(100, 100), new Point(0, 100) };
             var moved = CalculateShape.GetOffSetPolygonPtArray(10, square);
             Assert.Equal(new[] { new Point(10, 90), new Point(90, 90), new Point(90, 10), new Point(10, 10) }, moved);
+            Assert.Equal(new RectangleF(2, 2, 96, 96), CalculateShape.GetCircleOffSetGraphicsPath(2, 0, 0, 100, 100).GetBounds());
+        }
+
+        [Fact]
+        public void AlignedTextStaysInsideItsBox()
+        {
+            var bmp = Draw(g => { var r = new Rectangle(0, 0, 100, 18); StaticMethod.DrawText("Short", SystemFonts.DefaultFont, ref g, ref r, Color.White, RightToLeft.No, ContentAlignment.MiddleRight); });
+            int lit = 0;
+            for (int x = 0; x < bmp.Width; x++)
+                for (int y = 0; y < bmp.Height; y++)
+                    if (bmp.GetPixel(x, y).R > 0) { Assert.InRange(x, 0, 99); lit++; }
+            Assert.True(lit > 0);
         }
 
         [Fact]

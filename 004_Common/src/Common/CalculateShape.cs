@@ -19,10 +19,10 @@ namespace Common
         /// <returns></returns>
         public static GraphicsPath GetCircleOffSetGraphicsPath(int offSet, int x, int y,int circleWidth, int circleHeight)
         {
-            // The origin moves by offSet but the size shrinks by offSet only once. For x 0, width
-            // 100 and offSet 2, the ellipse spans 2 to 100, so the right edge stays.
+            // The origin moves by offSet and the size shrinks by offSet on both sides. For x 0,
+            // width 100 and offSet 2, the ellipse spans 2 to 98, concentric with the original.
             GraphicsPath offsetPath = new GraphicsPath();
-            offsetPath.AddEllipse(x+offSet ,y+offSet ,circleWidth - offSet,circleHeight -offSet);
+            offsetPath.AddEllipse(x+offSet ,y+offSet ,circleWidth - 2 * offSet,circleHeight - 2 * offSet);
             return offsetPath;
         }
 

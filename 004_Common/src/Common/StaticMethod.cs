@@ -125,9 +125,9 @@ namespace Common
             r = ImageDrawRect.HAlignWithin(size, r, textAlign);
             r = ImageDrawRect.VAlignWithin(size, r, textAlign);
 
-            // X is scaled, not shifted, so text moves further right the further it starts. For
-            // example, X 40 becomes 50.
-            r.X = (int)(r.X * 1.25);
+            // X is shifted, not scaled, so the text keeps its aligned place within the box. For
+            // example, X 40 becomes 41.
+            r.X = (int)(r.X + 1.25);
 
             // draw the string into the bitmap
             StringFormat sf2 = new StringFormat();
