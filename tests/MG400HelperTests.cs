@@ -118,6 +118,9 @@ namespace Tests
 
             xml.ModifyMacroID(profile, "Copy", 5);
             Assert.Equal(5, xml.FindMacroList(profile).Single().MacroID);
+            xml.ModifyMacroID(profile, "Paste", 2);
+            xml.UpdateProfileMacro(Macro(5, "Copy", "17", "67"));
+            Assert.Empty(xml.FindMacroList(profile));
             xml.ModifyProfileMacro(Macro(5, "Copy", "17", "88"), profile);
             Assert.Equal(new[] { "17", "88" }, xml.ReadMacro(profile, "Copy").KeyList.Cast<string>().Select(k => k.Trim()).Where(k => k != ""));
             var pc = xml.FindMacroPC(profile, "PID_0x1654");
@@ -285,7 +288,8 @@ namespace Tests
             string[] reports = fixture.Reports();
             Assert.Equal(8, reports.Length);
             Assert.StartsWith("0901010F0F", reports[0]);
-            Assert.StartsWith("0904021F1F", reports[1]);
+            Assert.StartsWith("0901021F1F", reports[1]);
+            Assert.StartsWith("0904033F3F", reports[2]);
         }
 
         static void Press(Control button, string handler = "OnMouseUp")

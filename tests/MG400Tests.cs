@@ -62,6 +62,7 @@ namespace Tests
             string dir;
             Assert.Equal(18, Update(null, true, out dir));
             Assert.Equal(19, Update(Dld(1, false), false, out dir));
+            Assert.Equal(0, Run.Wait(dir, "MG400.exe", "-x", 60));
         }
     }
 }

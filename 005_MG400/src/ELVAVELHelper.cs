@@ -818,8 +818,8 @@ namespace MG400
             AdSetting.DoubleClkSpeed = 6;//雙擊速度
 
             // Sends one 0x09 command for each of the 5 levels, numbered from 1. Only the level
-            // whose number equals CurrentDPILevel gets 0x04 in byte 2; every other level gets
-            // 0x01. Bytes 4 and 5 carry the same value.
+            // whose number is one more than the zero-based CurrentDPILevel gets 0x04 in byte 2;
+            // every other level gets 0x01. Bytes 4 and 5 carry the same value.
             for (int DPILevel = 1; DPILevel <= 5; DPILevel++)
             {
                 byte[] DPI1 = new byte[65];
@@ -827,7 +827,7 @@ namespace MG400
                 DPI1[3] = (byte)DPILevel;
 
 
-                if (AdSetting.CurrentDPILevel == DPILevel)
+                if (AdSetting.CurrentDPILevel == DPILevel - 1)
                     DPI1[2] = (byte)0x04;
                 else//關閉
                     DPI1[2] = 0x01;

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.IO;
 using System.Text;
+using System.Linq;
 
 namespace MG400
 {
@@ -1850,7 +1851,7 @@ namespace MG400
             {
                 if (xn.ChildNodes.Count > 0)
                 {
-                    foreach (XmlNode node in xn)
+                    foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
                         if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
                         {
@@ -1933,7 +1934,7 @@ namespace MG400
                         // Macro element.
                         foreach (XmlNode CNode in node)
                         {
-                            CNode.InnerText = key;
+                            CNode.InnerText = key.Trim();
                         }
                     }
                     else if (flag)
@@ -1987,7 +1988,7 @@ namespace MG400
             {
                 if (xn.ChildNodes.Count > 0)
                 {
-                    foreach (XmlNode node in xn)
+                    foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
                         if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
                         {
@@ -2090,7 +2091,7 @@ namespace MG400
             {
                 if (xn.ChildNodes.Count > 0)
                 {
-                    foreach (XmlNode node in xn)
+                    foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
                         if (node.Attributes["MacroID"].Value.ToString() == mst.MacroID.ToString())
                         {
@@ -2890,6 +2891,7 @@ namespace MG400
             string CurrentConfigFileName = string.Empty;
             liConfigName.Clear();
             liConfigIcon.Clear();
+            liConfigApp.Clear();
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(DataBaseFileDir);
@@ -3128,7 +3130,7 @@ namespace MG400
                                     try
                                     {
                                         MacroStruct mst = Common.MacroList.MacroStructList.Find(delegate(MacroStruct var) { return var.MacroID == ID; });
-                                        if (string.IsNullOrEmpty(ck) || mst == null)
+                                        if (mst == null)
                                         {
                                             ck = Common.MacroList.MacroStructList.Find(delegate(MacroStruct var) { return var.MacroName == cmd.ConfigName; }).MacroName;
                                         }
@@ -4239,7 +4241,7 @@ namespace MG400
             // MyMacros must exist, and every child must carry the attribute being compared, or
             // this throws NullReferenceException.
             XmlNode xn = xmldoc.SelectSingleNode("//MyMacros");
-            foreach (XmlNode node in xn)
+            foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (node.Attributes != null)
                 {
@@ -4258,7 +4260,7 @@ namespace MG400
             xmldoc.XmlResolver = null;
             xmldoc.Load(Profile);
             XmlNode xn = xmldoc.SelectSingleNode("//MyMacros");
-            foreach (XmlNode node in xn)
+            foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
             {
                 if (node.Attributes != null)
                 {
@@ -4609,7 +4611,7 @@ namespace MG400
             XmlNode xn = xmldoc.SelectSingleNode("//MyMacros");
             if (xn != null)
             {
-                foreach (XmlNode node in xn)
+                foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                 {
                     if (node.Attributes["MacroID"].Value == MacroID.ToString() && node.Attributes["MacroName"].Value == MacroName)
                     {

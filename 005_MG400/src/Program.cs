@@ -47,7 +47,7 @@ namespace MG400
                 IntPtr proc_wp = FileIO.FindWindow(null, "P308_FWUpdateTool");
                 FileIO.PostMessage(proc_wp, 1125, 0, 1000);
             }
-            return 10;
+            return ExitCode;
         }
 
         static void AppDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

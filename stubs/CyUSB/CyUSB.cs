@@ -35,7 +35,7 @@ namespace CyUSB
     }
 
     /// <summary>The devices of the asked kinds now on the bus; each call looks again.</summary>
-    public class USBDeviceList
+    public class USBDeviceList : IDisposable
     {
         private readonly byte mask;
 
@@ -82,6 +82,11 @@ namespace CyUSB
         }
 
         public void Remove(IntPtr hDev)
+        {
+        }
+
+        /// <summary>The list holds no device handles here, so there is nothing to release.</summary>
+        public void Dispose()
         {
         }
     }

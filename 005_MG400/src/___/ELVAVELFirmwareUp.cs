@@ -307,6 +307,8 @@ namespace MG400.子界面
                     // with fresh callbacks.
                     if (_hidDevices.Count > 0 && _hidDevice == null) //占用情况
                     {
+                        _cyDevices.Dispose();
+                        _hidDevices.Dispose();
                         _cyDevices = new USBDeviceList(CyConst.DEVICES_CYUSB, new App_PnP_Callback(PnPCyUSBEventHandler));
                         _hidDevices = new USBDeviceList(CyConst.DEVICES_HID, new App_PnP_Callback(PnPHIDEventHandler));
                     }
