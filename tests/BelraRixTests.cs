@@ -153,6 +153,18 @@ namespace Tests
                 byte[] still = Binary(client.Ask(Cmd(8, "1</pid><image_path>" + png + "</image_path>")));
                 Assert.Equal(new byte[] { 0x01, 0x00, 0xE8, 0x03, 0x40, 0xC8, 0x51, 0xD9 }, still);
 
+                // Two clients converting at once: each answer comes on its own connection.
+                string big = Path.Combine(server.Dir, "big.png");
+                using (var bmp = new Bitmap(1200, 1200))
+                    bmp.Save(big, ImageFormat.Png);
+                using (var other = new Client())
+                {
+                    client.Send(Cmd(8, "1</pid><image_path>" + big + "</image_path>"));
+                    other.Send(Cmd(8, "1</pid><image_path>" + png + "</image_path>"));
+                    Assert.NotNull(client.Read(30000));
+                    Assert.NotNull(other.Read(30000));
+                }
+
                 string rgbAnswer = client.Ask(Cmd(9, "4</pid><image_path>" + png + "</image_path>"));
                 Assert.Equal("9", Node(rgbAnswer, "command_id"));
                 byte[] rgb = Binary(rgbAnswer);
@@ -184,10 +196,14 @@ namespace Tests
                 while ((answer = client.Read()) != null && Node(answer, "spectrum") != null) { }
                 Assert.Equal("255", Node(answer, "command_id"));
             }
-            foreach (var family in new[] { new[] { 3, 511 }, new[] { 4, 1023 } })
+            // Louder, at amplitude 0.2: band 19 reaches 167, one character of that code.
+            File.WriteAllBytes(Path.Combine(server.Dir, "samples.f32"), Enumerable.Range(0, 16384)
+                .SelectMany(i => BitConverter.GetBytes((float)(0.2 * Math.Sin(2 * Math.PI * i / 32)))).ToArray());
+            foreach (var family in new[] { new[] { 2, 255 }, new[] { 3, 511 }, new[] { 4, 1023 } })
                 using (var client = new Client())
                 {
-                    client.Ask(Cmd(family[0], "2</pid><switch>1</switch>"));
+                    string loud = Node(client.Ask(Cmd(family[0], "2</pid><switch>1</switch>")), "spectrum").Replace("&#x0;", "\0");
+                    Assert.Equal(167, (int)loud[19]);
                     client.Send(Cmd(family[0], "2</pid><switch>0</switch>"));
                     string answer;
                     while ((answer = client.Read()) != null && Node(answer, "spectrum") != null) { }
@@ -225,6 +241,24 @@ namespace Tests
                     Assert.Equal("0", Node(answer, "notification_mail"));
                     client.Send(Cmd(cmd, "2</pid><switch>0</switch>"));
                 }
+
+            // A mail toast from the last second of a minute still counts on a tick just after it.
+            DateTime now = DateTime.Now;
+            if (now.Second > 55)
+            {
+                Thread.Sleep((61 - now.Second) * 1000);
+                now = DateTime.Now;
+            }
+            string toasts = Path.Combine(server.Dir, "toasts");
+            File.WriteAllText(toasts, "Microsoft.Office.OUTLOOK.EXE.16|Outlook|2\n");
+            File.SetLastWriteTime(toasts, now.Date.AddHours(now.Hour).AddMinutes(now.Minute + 1).AddSeconds(-1));
+            int cycle = (61 - now.Second) * 1000;
+            using (var client = new Client())
+            {
+                client.Send(Cmd(14, "2</pid><switch>1</switch><cycle_time>" + cycle + "</cycle_time><notification_mail>1</notification_mail>"));
+                Assert.Equal("1", Node(client.Read(cycle + 5000), "notification_mail"));
+                client.Send(Cmd(14, "2</pid><switch>0</switch>"));
+            }
         }
 
         [Fact]
@@ -256,6 +290,22 @@ namespace Tests
                 Assert.Equal("57", Node(answer, "battery_percent"));
                 Assert.Equal("1", Node(answer, "power_online"));
                 Assert.Equal("8", Node(answer, "charge_status"));
+            }
+        }
+
+        [Fact]
+        public void CommandsSplitOrJoinedAcrossReadsAreAllAnswered()
+        {
+            string command = Cmd(1, "2</pid>");
+            using (var client = new Client())
+            {
+                client.Send(command.Substring(0, 20));
+                Thread.Sleep(300);
+                client.Send(command.Substring(20));
+                Assert.Equal("1", Node(client.Read(), "command_id"));
+                client.Send(command + command);
+                Assert.NotNull(client.Read());
+                Assert.NotNull(client.Read());
             }
         }
 

@@ -236,12 +236,13 @@ namespace BelraRix
                     System.Threading.Thread.Sleep(m_iInterval + 50);
                 }
 
-                // Cleared on exit so Set can start a fresh scan thread, but not when an exception
+                // Cleared on exit so Set can start a fresh scan thread, also when an exception
                 // ends the loop.
                 m_ScanThread = null;
             }
             catch (Exception ex)
             {
+                m_ScanThread = null;
                 ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
             }
         }
@@ -516,6 +517,9 @@ namespace BelraRix
 
         private void AudioApectrum_Tick(object sender, EventArgs e)
         {
+            // A tick that comes while the last one still runs is skipped, so they never share
+            // the list and the FFT buffer.
+            if (!Monitor.TryEnter(m_spectrumDataList)) return;
             try
             {
                 m_spectrumDataList.Clear();
@@ -571,7 +575,7 @@ namespace BelraRix
                 byte[] array = m_spectrumDataList.ToArray();
 
                 // 產生頻譜字串
-                m_xmlInfo.strSpectrum = Encoding.UTF8.GetString(array);
+                m_xmlInfo.strSpectrum = Encoding.GetEncoding("ISO-8859-1").GetString(array);
                 string strUdpXml = GenerateXml(m_xmlInfo);
 
                 byte[] sendBytes = Encoding.UTF8.GetBytes(strUdpXml);
@@ -600,6 +604,7 @@ namespace BelraRix
             {
                 ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
             }
+            finally { Monitor.Exit(m_spectrumDataList); }
         }
     }
 }

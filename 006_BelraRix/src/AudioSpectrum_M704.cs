@@ -201,12 +201,13 @@ namespace BelraRix
                     Thread.Sleep(m_iInterval + 50);
                 }
 
-                // A null m_ScanThread is what lets Set start a fresh scan thread later. It is not
-                // reset when the loop ends through an exception.
+                // A null m_ScanThread is what lets Set start a fresh scan thread later. It is
+                // reset too when the loop ends through an exception.
                 m_ScanThread = null;
             }
             catch (Exception ex)
             {
+                m_ScanThread = null;
                 ACLog.getInstance().WriteLog("[AudioSpectrum_M704][ScanAudioThread] Exception: " + ex.Message.ToString());
             }
         }
@@ -453,6 +454,9 @@ namespace BelraRix
         /// </summary>
         private void AudioApectrum_Tick(object sender, EventArgs e)
         {
+            // A tick that comes while the last one still runs is skipped, so they never share
+            // the list and the spectrum field.
+            if (!Monitor.TryEnter(m_spectrumDataList)) return;
             try
             {
                 m_spectrumDataList.Clear();
@@ -510,9 +514,9 @@ namespace BelraRix
                 if (m_spectrumDataList.Count == 0) return;
 
                 byte[] results = m_spectrumDataList.ToArray();
-                // Each band byte, 0..255, is put through UTF-8 decoding to become the spectrum
+                // Each band byte, 0..255, becomes the character of that code in the spectrum
                 // text.
-                m_xmlInfo.strSpectrum = Encoding.UTF8.GetString(results);
+                m_xmlInfo.strSpectrum = Encoding.GetEncoding("ISO-8859-1").GetString(results);
                 string strSendMessage = GenerateXml(m_xmlInfo);
 
                 byte[] sendbytes = Encoding.UTF8.GetBytes(strSendMessage);
@@ -532,6 +536,7 @@ namespace BelraRix
             {
                 ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] Exception: " + ex.Message.ToString());
             }
+            finally { Monitor.Exit(m_spectrumDataList); }
         }
     }
 }

@@ -232,11 +232,13 @@ namespace BelraRix
                     Thread.Sleep(m_iInterval + 50);
                 }
 
-                // Clearing the field on exit tells Set that a new scan thread may be started.
+                // Clearing the field on exit, an exception's too, tells Set that a new scan
+                // thread may be started.
                 m_ScanThread = null;
             }
             catch (Exception e)
             {
+                m_ScanThread = null;
                 ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][ScanAudioThread] Exception: " + e.Message.ToString());
             }
         }
@@ -505,6 +507,9 @@ namespace BelraRix
         #region Private event
         private void AudioApectrum_Tick(object sender, EventArgs e)
         {
+            // A tick that comes while the last one still runs is skipped, so they never share
+            // the list, the FFT buffer and the request.
+            if (!Monitor.TryEnter(m_spectrumDataList)) return;
             try
             {
                 m_spectrumDataList.Clear();
@@ -575,7 +580,7 @@ namespace BelraRix
 
                 // The 32 level bytes are carried to GenerateXml as the spectrum text of the shared
                 // XmlInfo.
-                m_xmlInfo.strSpectrum = Encoding.UTF8.GetString(tempDataBuffer);
+                m_xmlInfo.strSpectrum = Encoding.GetEncoding("ISO-8859-1").GetString(tempDataBuffer);
                 string strXml = GenerateXml(m_xmlInfo);
 
                 byte[] bytes = Encoding.UTF8.GetBytes(strXml);
@@ -598,6 +603,7 @@ namespace BelraRix
             {
                 ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] Exception: " + exp.Message.ToString());
             }
+            finally { Monitor.Exit(m_spectrumDataList); }
         }
 
         #endregion

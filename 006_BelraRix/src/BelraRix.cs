@@ -14,7 +14,6 @@ namespace BelraRix
     public class BelraRix : Form
     {
         // Define sever`s variable
-        Byte[] m_byteData = new byte[10240];
         /// <summary>
         /// Clients connect to this fixed port.
         /// </summary>
@@ -132,8 +131,9 @@ namespace BelraRix
                 if (null != m_clientSocket)
                 {
                     // Each client gets its own receive thread. m_clientSocket only keeps the
-                    // latest one.
+                    // latest one; the threads run in the background, so they end with the program.
                     Thread receiveThread = new Thread(ReceiveMessage);
+                    receiveThread.IsBackground = true;
                     receiveThread.Start(m_clientSocket);
                 }
             }
@@ -182,6 +182,11 @@ namespace BelraRix
         private void ReceiveMessage(Object client)
         {
             Socket clientSocket = (Socket)client;
+            // Each client has its own buffer; text read past one command waits for the next.
+            Byte[] m_byteData = new byte[10240];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
+            char[] chars = new char[m_byteData.Length];
+            string strPending = String.Empty;
 
             while (true)
             {
@@ -189,18 +194,25 @@ namespace BelraRix
                 {
                     int iTrimPixelNoclock5 = 20;
                     int iTrimPixelClock5 = 5;
-                    // Each read is parsed as one whole XML command. A single read holds at most
-                    // 10240 bytes.
-                    int bytes = clientSocket.Receive(m_byteData);
-                    // Receive returns 0 once the peer has closed its side, so the connection is
-                    // torn down and this thread ends.
-                    if (bytes <= 0)
+                    // Reads until a whole command, up to its closing </root>, has arrived. A read
+                    // holds at most 10240 bytes: part of a command, or several.
+                    if (strPending.IndexOf("</root>") < 0)
                     {
-                        DestroySocket(clientSocket);
-                        break;
+                        int bytes = clientSocket.Receive(m_byteData);
+                        // Receive returns 0 once the peer has closed its side, so the connection
+                        // is torn down and this thread ends.
+                        if (bytes <= 0)
+                        {
+                            DestroySocket(clientSocket);
+                            break;
+                        }
+                        strPending += new string(chars, 0, decoder.GetChars(m_byteData, 0, bytes, chars, 0));
+                        continue;
                     }
 
-                    string strXml = Encoding.UTF8.GetString(m_byteData, 0, bytes);
+                    int iEnd = strPending.IndexOf("</root>") + "</root>".Length;
+                    string strXml = strPending.Substring(0, iEnd);
+                    strPending = strPending.Substring(iEnd);
                     ACLog.getInstance().WriteLog(strXml);
 
                     // A missing or unparsable command_id leaves iCmdId at its default. Such input
@@ -455,7 +467,7 @@ namespace BelraRix
                 try
                 {
                     // Only the last accepted client is closed here. Earlier clients are closed by
-                    // their own receive threads when their reads fail.
+                    // their own receive threads when their reads fail, or when the program ends.
                     if (null != m_clientSocket)
                     {
                         m_clientSocket.Shutdown(SocketShutdown.Both);

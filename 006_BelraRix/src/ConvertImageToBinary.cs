@@ -39,6 +39,7 @@ namespace BelraRix
 
         private Socket m_socket = null;
         private XmlInfo m_xmlInfo = null;
+        private readonly object m_lock = new object();
         private string MODULE_DIR = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\ASUS\ArmourySDK\Keyboard\";
 
         /// <summary>
@@ -146,7 +147,7 @@ namespace BelraRix
 		/// Replaces the image path in the request with the binary path before echoing the request
 		/// back.
 		/// </summary>
-		public void ThreadRun(object obj)
+		public void ThreadRun(object obj, Socket socket)
 		{
 			try
 			{
@@ -159,12 +160,12 @@ namespace BelraRix
                 string strXml = GenerateXml(xmlInfo);
 				ACLog.getInstance().WriteLog("[ConvertImageToBinary][ThreadRun] " + strXml);
 				byte[] bytData = Encoding.UTF8.GetBytes(strXml);
-				if (m_socket == null)
+				if (socket == null)
 					ACLog.getInstance().WriteLog("[ConvertImageToBinary][ThreadRun] Socket = null");
-				if (m_socket.Connected == false)
+				if (socket.Connected == false)
 					ACLog.getInstance().WriteLog("[ConvertImageToBinary][ThreadRun] Socket Connected = FALSE");
-				if (m_socket != null && m_socket.Connected)
-					m_socket.Send(bytData, bytData.Length, SocketFlags.None);
+				if (socket != null && socket.Connected)
+					socket.Send(bytData, bytData.Length, SocketFlags.None);
 			}
 			catch (Exception e)
 			{
@@ -174,7 +175,7 @@ namespace BelraRix
 
 		/// <summary>
 		/// Writes the header plus packed frames and returns the output path. It returns an empty
-		/// string if loading or setup fails before the path is assigned.
+		/// string if any step fails.
 		/// </summary>
 		public string GetBinaryFile(string strFilePath)
 		{
@@ -286,6 +287,9 @@ namespace BelraRix
 
 				if(bmp!=null)
 					bmp.Dispose();
+				if (gifBmpList != null)
+					foreach (FrameInfo frame in gifBmpList)
+						frame.bmp.Dispose();
 
 				// A multi-frame header is a 2-byte frame count followed by one 2-byte duration per
 				// frame, each low byte first. For example, 3 frames make (3+1)*2 = 8 header bytes.
@@ -342,6 +346,7 @@ namespace BelraRix
 			}
 			catch (Exception e)
 			{
+				strResult = "";
 				ACLog.getInstance().WriteLog("[ConvertImageToBinary][GetBinaryFile] Exception: " + e.Message.ToString());
 			}
 
@@ -465,15 +470,15 @@ namespace BelraRix
         }
 
         /// <summary>
-        /// The socket is kept in an instance field that the worker thread reads later, so a second
-        /// Run call before the send replaces the target socket.
+        /// The worker thread gets this call's socket, so each request is answered on its own
+        /// connection. Conversions run one at a time, since they all write the same temp.bin.
         /// </summary>
         public void Run(Socket socket, XmlInfo xmlInfo)
 		{
 			m_socket = socket;
 			m_xmlInfo = xmlInfo;
-			Thread thread = new Thread(ThreadRun);
-			thread.Start(xmlInfo);
+			Thread thread = new Thread(() => { lock (m_lock) ThreadRun(xmlInfo, socket); });
+			thread.Start();
 		}
 
 		/// <summary>
@@ -534,11 +539,12 @@ namespace BelraRix
 		private List<FrameInfo> LoadGif(string path)
 		{
 			List<FrameInfo> listBmpBackup = null;
+			Image gif = null;
 			try
 			{
 				if (!File.Exists(path))
 					throw new IOException("File does not exist");
-				var gif = Image.FromFile(path);
+				gif = Image.FromFile(path);
 				var gifFrames = gif.GetFrameCount(FrameDimension.Time);
 				listBmpBackup = new List<FrameInfo>();
 
@@ -565,6 +571,11 @@ namespace BelraRix
 			catch (Exception e)
 			{
 				ACLog.getInstance().WriteLog("[ConvertImageToBinary][LoadGif] Exception: " + e.Message.ToString());
+			}
+			finally
+			{
+				if (gif != null)
+					gif.Dispose();
 			}
 
 			return listBmpBackup;

@@ -44,6 +44,7 @@ namespace BelraRix
         }
         private Socket m_socket = null;
         private XmlInfo m_xmlInfo = null;
+        private readonly object m_lock = new object();
 
         string MODULE_DIR = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\BRIVERIA\\ArmourySDK\\Keyboard\\";
 
@@ -151,7 +152,7 @@ namespace BelraRix
             }
         }
 
-        public void ThreadRun(object obj)
+        public void ThreadRun(object obj, Socket socket)
         {
             try
             {
@@ -162,15 +163,15 @@ namespace BelraRix
                 xmlInfo.strFilePath = strBinaryPath;
                 string strXml = GenerateXml(xmlInfo);
                 ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ThreadRun] " + strXml);
-                if (m_socket == null)
+                if (socket == null)
                     ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ThreadRun] Socket = null");
-                if (m_socket != null && !m_socket.Connected)
+                if (socket != null && !socket.Connected)
                     ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ThreadRun] Socket Connected = FALSE");
 
                 byte[] buffer = Encoding.UTF8.GetBytes(strXml);
 
-                if (m_socket != null && m_socket.Connected)
-                    m_socket.Send(buffer, buffer.Length, SocketFlags.None);
+                if (socket != null && socket.Connected)
+                    socket.Send(buffer, buffer.Length, SocketFlags.None);
             }
             catch (Exception ex)
             {
@@ -290,9 +291,13 @@ namespace BelraRix
                     }
                 }
 
-                // Only the still image is disposed here. GIF frame bitmaps stay in bmpList.
+                // The still image and the GIF frame bitmaps are disposed here; only the frame
+                // durations in bmpList are read below.
                 if (bmp != null)
                     bmp.Dispose();
+                if (bmpList != null)
+                    foreach (FrameInfo frame in bmpList)
+                        frame.bmp.Dispose();
 
                 if (GIF_Flag && outCount > 1)
                 {
@@ -349,6 +354,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
+                strOutPath = "";
                 ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GetBinaryFile] Exception: " + ex.Message.ToString());
             }
             return strOutPath;
@@ -516,9 +522,8 @@ namespace BelraRix
         }
 
         /// <summary>
-        /// The socket is kept in a shared field and read by the worker thread when it sends. A
-        /// later Run call on the same instance replaces the socket that an earlier conversion will
-        /// reply on.
+        /// The worker thread gets this call's socket, so each request is answered on its own
+        /// connection. Conversions run one at a time, since they all write the same temp.bin.
         /// </summary>
         public void Run(Socket socket, XmlInfo xmlInfo)
         {
@@ -526,19 +531,20 @@ namespace BelraRix
             // Otherwise the result is just logged.
             m_socket = socket;
             m_xmlInfo = xmlInfo;
-            Thread thread = new Thread(new ParameterizedThreadStart(ThreadRun));
-            thread.Start(xmlInfo);
+            Thread thread = new Thread(() => { lock (m_lock) ThreadRun(xmlInfo, socket); });
+            thread.Start();
         }
 
         private List<FrameInfo> LoadGif(string path)
         {
             List<FrameInfo> bmpList = null;
+            Image gifImg = null;
             try
             {
                 if (!File.Exists(path))
                     throw new IOException("File does not exist");
-                // Image.FromFile keeps the file open until gifImg is disposed below.
-                Image gifImg = Image.FromFile(path);//从GIF图片文件加载   
+                // Image.FromFile keeps the file open until gifImg is disposed below, on failure too.
+                gifImg = Image.FromFile(path);//从GIF图片文件加载   
                 int gifFrameCount = gifImg.GetFrameCount(FrameDimension.Time);
                 bmpList = new List<FrameInfo>();
                 // Property 0x5100 is the GIF frame delay list: 4 bytes per frame, in hundredths of
@@ -564,6 +570,11 @@ namespace BelraRix
             catch (Exception ex)
             {
                 ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][LoadGif] Exception: " + ex.Message.ToString());
+            }
+            finally
+            {
+                if (gifImg != null)
+                    gifImg.Dispose();
             }
             // Returns null on any failure, including a missing file. GetBinaryFile then fails when
             // reading Count and returns an empty path.

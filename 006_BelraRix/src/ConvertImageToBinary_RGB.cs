@@ -33,7 +33,7 @@ namespace BelraRix
             return m_instance;
         }
 
-        private Socket m_socket = null;
+        private readonly object m_lock = new object();
         private string MODULE_DIR = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\BRIVERIA\ArmourySDK\Keyboard\";
 
         public ConvertImageToBinary_RGB()
@@ -61,14 +61,14 @@ namespace BelraRix
             return xmlInfo;
         }
 
-        public void ThreadRun(object obj)
+        public void ThreadRun(object obj, Socket socket)
         {
             try
             {
                 XmlInfo xmlInfo = (XmlInfo)obj;
                 xmlInfo.strFilePath = GetBinaryFile(xmlInfo.strFilePath);
                 string strXml = ReplyXml.Generate(xmlInfo.iVid, xmlInfo.iPid, xmlInfo.strDeviceSN, xmlInfo.iCmdId, "binary_path", xmlInfo.strFilePath);
-                ReplyXml.Send(m_socket, strXml, "[ConvertImageToBinary_RGB][ThreadRun]");
+                ReplyXml.Send(socket, strXml, "[ConvertImageToBinary_RGB][ThreadRun]");
             }
             catch (Exception e)
             {
@@ -133,13 +133,13 @@ namespace BelraRix
         }
 
         /// <summary>
-        /// Converts on a thread of its own and answers on the socket with binary_path.
+        /// Converts on a thread of its own, one at a time since all write temp_rgb.bin, and answers
+        /// on this call's socket with binary_path.
         /// </summary>
         public void Run(Socket socket, XmlInfo xmlInfo)
         {
-            m_socket = socket;
-            Thread thread = new Thread(ThreadRun);
-            thread.Start(xmlInfo);
+            Thread thread = new Thread(() => { lock (m_lock) ThreadRun(xmlInfo, socket); });
+            thread.Start();
         }
     }
 }

@@ -231,8 +231,8 @@ namespace BelraRix
                 // waiting for another request.
                 if (!m_socket.Connected)
                 {
-                    m_tNotify.Stop();
-                    m_tNotify = null;
+                    ((System.Timers.Timer)source).Stop();
+                    if (m_tNotify == source) m_tNotify = null;
                     return;
                 }
 
@@ -240,7 +240,8 @@ namespace BelraRix
                 int iCalendar = 0;
                 int iMail = 0;
                 // Access is requested only on the first tick; m_bFlag is set before the await, so
-                // later ticks that fire during the request skip it and use m_listener directly.
+                // later ticks that fire during the request skip it and use m_listener directly. A
+                // failed request clears it again, so the next request asks once more.
                 if (!m_bFlag)
                 {
                     m_bFlag = true;
@@ -251,8 +252,9 @@ namespace BelraRix
                     // again.
                     if (!ApiInformation.IsTypePresent("Windows.UI.Notifications.Management.UserNotificationListener"))
                     {
-                        m_tNotify.Stop();
-                        m_tNotify = null;
+                        ((System.Timers.Timer)source).Stop();
+                        if (m_tNotify == source) m_tNotify = null;
+                        m_bFlag = false;
                         return;
                     }
 
@@ -263,8 +265,9 @@ namespace BelraRix
                     // again only after a new request rearms it.
                     if (eStatus != UserNotificationListenerAccessStatus.Allowed)
                     {
-                        m_tNotify.Stop();
-                        m_tNotify = null;
+                        ((System.Timers.Timer)source).Stop();
+                        if (m_tNotify == source) m_tNotify = null;
+                        m_bFlag = false;
                         return;
                     }
                 }
@@ -303,16 +306,12 @@ namespace BelraRix
                     else if (strAppUser.Equals("microsoft.windowscommunicationsapps_8wekyb3d8bbwe!microsoft.windowslive.calendar") &&
                         m_xmlInfo.iNotification_Calendar == 1)
                     {
-                        if (iNowYear == iYear &&  iNowMonth == iMonth &&  
-                            iNowDay == iDay &&  iNowHour == iHour &&  iNowMinute == iMinute)
-                        {
-                            // Counts only when the notification arrived within the last iRepeat
-                            // seconds of the same minute, so each calendar toast is reported on
-                            // about one tick rather than for as long as it stays in the Action
-                            // Center.
-                            if (iNowSecond - iSecond < iRepeat)
-                                iCalendar = 1;
-                        }
+                        // Counts only when the notification arrived within the last iRepeat
+                        // seconds, across a minute's end too, so each calendar toast is reported
+                        // on about one tick rather than for as long as it stays in the Action
+                        // Center.
+                        if ((DateTimeOffset.Now - notif.CreationTime).TotalSeconds < iRepeat)
+                            iCalendar = 1;
                     }
                     else if ((strAppUser.Equals("Microsoft.Office.OUTLOOK.EXE.15") ||
                               strAppUser.Equals("Microsoft.Office.OUTLOOK.EXE.16") ||
@@ -320,14 +319,10 @@ namespace BelraRix
                               strAppUser.Equals("Microsoft.OutlookForWindows_8wekyb3d8bbwe!Microsoft.OutlookforWindows")) &&
                               m_xmlInfo.iNotification_Mail == 1)
                     {
-                        if (iNowYear == iYear && iNowMonth == iMonth &&
-                            iNowDay == iDay && iNowHour == iHour && iNowMinute == iMinute)
-                        {
-                            // Uses the same recency window as calendar reminders, so a mail toast
-                            // raises the flag once instead of on every tick.
-                            if (iNowSecond - iSecond < iRepeat)
-                                iMail = 1;
-                        }
+                        // Uses the same recency window as calendar reminders, so a mail toast
+                        // raises the flag once instead of on every tick.
+                        if ((DateTimeOffset.Now - notif.CreationTime).TotalSeconds < iRepeat)
+                            iMail = 1;
                     }
                 }
 
