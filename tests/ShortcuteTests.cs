@@ -31,5 +31,13 @@ namespace Tests
         {
             Assert.Contains("TargetPath=C:\\Suite\\View\\\\HomePage.exe", LinkWritten(null));
         }
+
+        [Fact]
+        public void WithoutTheInstallFolderNoShortcutIsWritten()
+        {
+            string dir = Run.CopyOf("007_IWshRuntimeLibrary/src/Shortcute/bin/Debug/net48");
+            Assert.Equal(0, Run.Wait(dir, "Shortcute.exe", "", 60, "MONO_REGISTRY_PATH", Path.Combine(dir, "reg")));
+            Assert.False(File.Exists(Path.Combine(dir, "shortcut.lnk")));
+        }
     }
 }

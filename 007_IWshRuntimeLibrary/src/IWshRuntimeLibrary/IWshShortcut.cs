@@ -6,10 +6,10 @@ using System.Runtime.InteropServices;
 namespace IWshRuntimeLibrary
 {
     /// <summary>
-    /// Only the members used by Program are declared; the DispId values select the matching members
-    /// of the COM shortcut object.
+    /// Only the members used by Program are declared, so calls go through IDispatch, where the
+    /// DispId values select the matching members of the COM shortcut object.
     /// </summary>
-    [ComImport, DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [ComImport, DefaultMember("FullName"), Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShortcut
     {
         [DispId(0)]

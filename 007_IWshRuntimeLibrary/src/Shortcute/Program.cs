@@ -22,10 +22,15 @@ namespace Shortcute
         static void Main()
         {
             // Registry32 view is opened and the subkey path itself names WOW6432Node, so the key
-            // read is the 32-bit redirected one; a missing key makes REG_SubKey null and the next
-            // line throws outside the try.
+            // read is the 32-bit redirected one; a missing key or value is logged as a failure and
+            // no shortcut is written.
             var REG = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
             var REG_SubKey = REG.OpenSubKey(@"SOFTWARE\WOW6432Node\BRIVERIA\ArmouryDevice");
+            if (REG_SubKey == null || REG_SubKey.GetValue("Installation location") == null)
+            {
+                OutputDebugString("[AC Installer] create shorcut fail.  no installation location");
+                return;
+            }
             string M_Directory = REG_SubKey.GetValue("Installation location").ToString();
             string Locate = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             string IniFile = Locate + @"\Setup.ini";
