@@ -47,10 +47,10 @@ namespace ArmourySwAgent
         private static Thread m_thread = null;
 
         /// <summary>
-        /// Shared with the worker thread, which reads it once it starts; a second request arriving
-        /// first can change which direction an earlier thread applies.
+        /// The last request's function; each worker thread is handed its own when it starts.
         /// </summary>
         private static int iFuncId = 0;
+        private static readonly object m_lock = new object();
 
         private const int START = 1;
         private const int CLEAN = 2;
@@ -154,10 +154,10 @@ namespace ArmourySwAgent
 
             iFuncId = ACCELERATE;
 
-            // Each request gets its own thread; earlier threads are not joined, so two steps can
-            // run at once and read the same stored level.
-            m_thread = new Thread(new ThreadStart(ThreadProc));
-            m_thread.Start();
+            // Each request gets its own thread; earlier threads are not joined, but the steps take
+            // turns, each reading the level the last one stored.
+            m_thread = new Thread(new ParameterizedThreadStart(ThreadProc));
+            m_thread.Start(iFuncId);
         }
 
         public void DecelerateFan()
@@ -169,12 +169,13 @@ namespace ArmourySwAgent
 
             iFuncId = DECELERATE;
 
-            m_thread = new Thread(new ThreadStart(ThreadProc));
-            m_thread.Start();
+            m_thread = new Thread(new ParameterizedThreadStart(ThreadProc));
+            m_thread.Start(iFuncId);
         }
 
-        static void ThreadProc()
+        static void ThreadProc(object funcId)
         {
+            Monitor.Enter(m_lock);
             try
             {
                 if(!File.Exists(m_strDllDir))
@@ -203,7 +204,7 @@ namespace ArmourySwAgent
 
                 // Level stays within 0..3; stepping past either end returns without loading a
                 // profile, showing the indicator or rewriting the file.
-                switch(iFuncId)
+                switch((int)funcId)
                 {
                     case DECELERATE:
                         if(iSpeed > 0)
@@ -270,6 +271,10 @@ namespace ArmourySwAgent
             }
             catch(Exception)
             {
+            }
+            finally
+            {
+                Monitor.Exit(m_lock);
             }
         }
 
