@@ -158,6 +158,8 @@ namespace FWUpdater
 
                     if ((Directory.Exists(szCurrentPath) == true) && boolInstall)
                     {
+                        // The previous item's process has ended; its handle is released first.
+                        if (m_Process != null) m_Process.Dispose();
                         m_Process = new Process();
                         // The relative InstallPath resolves against the current directory.
                         m_Process.StartInfo.WorkingDirectory = InstallPath.ToString();
@@ -261,6 +263,7 @@ namespace FWUpdater
             // For HAL (any case), the ClassesRoot path replaces the key opened above.
             if(IndexReg.ToUpper().CompareTo("HAL") == 0)
             {
+                if (Key != null) Key.Close();
                 Key = Registry.ClassesRoot.OpenSubKey("CLSID\\{9C9E903E-BBC7-4A0E-8326-ED6AC85B9FCC}\\Instance\\{E9BBD754-6CF4-492E-BA89-782177A2771B}\\Instance" + @"\" + IndexRegKey, true);
             }
 
@@ -269,6 +272,7 @@ namespace FWUpdater
                 // A key without a Version value makes ToString throw, and update() treats that as
                 // an error.
                 strReadVersion = Key.GetValue("Version").ToString();
+                Key.Close();
 
 
                 OutputDebugString("[AC Installer] RegKey : " + IndexReg + @"\" + IndexRegKey + " RegVer : " + strReadVersion);

@@ -227,6 +227,8 @@ namespace FWUpdater
             }
 
             Key.SetValue("DisableElraTor", 1, RegistryValueKind.DWord);
+            Key.Close();
+            baseRegistryKey.Close();
    
             // The progress worker starts before the install thread. A Thread can be started only
             // once, and hiding InfoBGD removes the Install button so it can't be clicked again.
@@ -287,7 +289,9 @@ namespace FWUpdater
             RegistryKey baseRegistryKey;
             baseRegistryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
             // This throws if the framework key or its "Installation location" value is missing.
-            return baseRegistryKey.OpenSubKey(_ACFrameworkRegKey).GetValue("Installation location").ToString();
+            using (baseRegistryKey)
+            using (RegistryKey Key = baseRegistryKey.OpenSubKey(_ACFrameworkRegKey))
+                return Key.GetValue("Installation location").ToString();
         }
 
         private bool CreateShortcut()
