@@ -260,12 +260,17 @@ namespace Common
                         }
                         break;
                 }
+                path.Dispose();
+                lgb.Dispose();
+                pathline.Dispose();
+                pgb.Dispose();
+                _pen.Dispose();
             }
             catch
             { 
             	
             }
-            this.ResumeLayout(false);
+            finally { this.ResumeLayout(false); }
         }
 
         protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
@@ -322,6 +327,7 @@ namespace Common
                             e.Graphics.DrawString(text, this.Font, b, rect, sf);
                         }
                     }
+                    sf.Dispose();
                 }
             }
         }
@@ -364,6 +370,8 @@ namespace Common
             if (disposing)
             {
                 this.BtnNormalStateBgImg.Dispose();
+                this.BtnLightStateBgImg?.Dispose();
+                _path.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -104,11 +104,13 @@ namespace Common
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Pen drawPen = new Pen(new SolidBrush(Color.White));
+            Brush drawBrush = new SolidBrush(Color.White);
             StringFormat frm = new StringFormat();
             frm.Alignment = StringAlignment.Center;
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(128, Color.Firebrick)), 0, 0, Width, Height);
-            e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.Firebrick)), 0, 0, Width - 1, Height - 1);
+            using (Brush fill = new SolidBrush(Color.FromArgb(128, Color.Firebrick)))
+                e.Graphics.FillRectangle(fill, 0, 0, Width, Height);
+            using (Pen border = new Pen(Color.Firebrick))
+                e.Graphics.DrawRectangle(border, 0, 0, Width - 1, Height - 1);
 
             if (this.Enabled)
             {
@@ -120,7 +122,7 @@ namespace Common
                     e.Graphics.DrawString(
                         myELVAVELText.Text,
                         Font,
-                        drawPen.Brush,
+                        drawBrush,
                         new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
                         frm);
                 }
@@ -128,7 +130,7 @@ namespace Common
                     e.Graphics.DrawString(
                         myELVAVELText.Text,
                         Font,
-                        drawPen.Brush,
+                        drawBrush,
                         new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
                         frm);
             }
@@ -138,10 +140,12 @@ namespace Common
                 e.Graphics.DrawString(
                     myELVAVELText.Text,
                     Font,
-                    drawPen.Brush,
+                    drawBrush,
                     new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
                     frm);
             }
+            drawBrush.Dispose();
+            frm.Dispose();
             base.OnPaint(e);
         }
 

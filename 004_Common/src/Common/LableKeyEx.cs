@@ -18,8 +18,12 @@ namespace Common
             // Outlines go before base.OnPaint so the text is drawn over them. In the second call,
             // Width−10 and Height−10 are its right and bottom edges: for a 100×40 label it spans x
             // 10..90 and y 0..30.
-            g.DrawPath(new Pen(new SolidBrush(Color.Red)), DrawRoundRect(0, 0, Width - 1, Height - 1, 15));
-            g.DrawPath(new Pen(new SolidBrush(Color.Red)), DrawRoundRect(10, 0, Width - 10, Height - 10, 13));
+            using (Pen pen = new Pen(Color.Red))
+            using (GraphicsPath outer = DrawRoundRect(0, 0, Width - 1, Height - 1, 15), inner = DrawRoundRect(10, 0, Width - 10, Height - 10, 13))
+            {
+                g.DrawPath(pen, outer);
+                g.DrawPath(pen, inner);
+            }
             base.OnPaint(e);
         }
 

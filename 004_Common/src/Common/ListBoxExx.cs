@@ -113,8 +113,8 @@ namespace Common
 
 
             // Allowed characters are the CJK range, underscore, ASCII letters and digits, plus
-            // backspace (8). Once the weighted length would pass 15, the key is refused whatever
-            // it is.
+            // backspace (8). Once the weighted length would pass 15, the key is refused unless it
+            // is backspace.
             var regex1 = new System.Text.RegularExpressions.Regex(@"^[一-龥_a-zA-Z0-9]+$");
             if (IsHanZi(e) <= 15)
             {
@@ -130,13 +130,14 @@ namespace Common
                     }
                 }
             }
-            else e.Handled = true;
+            else e.Handled = e.KeyChar != 8;
         }
    
         /// <summary>
         /// Weighted length: a letter or digit counts 1, a character above 0xFF counts 2, and
-        /// anything else (such as underscore) counts 0. It includes the current text plus the key
-        /// being pressed, so "ab" followed by one Chinese character gives 4.
+        /// anything else (such as underscore) counts 0. It includes the current text, less the
+        /// selection that the key replaces, plus the key being pressed, so "ab" followed by one
+        /// Chinese character gives 4.
         /// </summary>
         private  int IsHanZi(KeyPressEventArgs e)
         {
@@ -170,7 +171,7 @@ namespace Common
             }
 
             char c;
-            string sss = txtEdit.Text;
+            string sss = txtEdit.Text.Remove(txtEdit.SelectionStart, txtEdit.SelectionLength);
             for (int i = 0; i < sss.Length; i++)
             {
 
@@ -319,6 +320,7 @@ namespace Common
             }
             //绘制描述
             pe.Graphics.DrawString(((ListBoxItem)Items[Index]).Title, this.Font, sb, 36, rec.Y + (ItemHeight - 19));
+            sb.Dispose();
         }
 
         /// <summary>
@@ -362,6 +364,7 @@ namespace Common
         {
             var p = new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle);
             this.OnPaint(p);
+            p.Graphics.Dispose();
             this.Refresh();
         }
 
@@ -401,6 +404,7 @@ namespace Common
         {
             var p = new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle);
             this.OnPaint(p);
+            p.Graphics.Dispose();
             this.Refresh();
         }
 
@@ -411,6 +415,7 @@ namespace Common
         {
             var p = new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle);
             this.OnPaint(p);
+            p.Graphics.Dispose();
             this.Refresh();
             base.OnMouseDoubleClick(e);
             // Double-click handlers run before the editor opens. With no selection, nothing opens.
@@ -450,7 +455,7 @@ namespace Common
             #region 初始化各部分颜色值
 
             // Empty colours are replaced with defaults, and the brushes are rebuilt on every
-            // paint.
+            // paint, the last paint's released first.
             this.TitleColor = this.TitleColor.IsEmpty ? Color.Black : this.TitleColor;
             this.DescriptionColor = this.DescriptionColor.IsEmpty ? Color.Black : this.DescriptionColor;
             this.BodyColor = this.BodyColor.IsEmpty ? Color.LightSteelBlue : this.BodyColor;
@@ -458,6 +463,13 @@ namespace Common
 
             #endregion 初始化各部分颜色值
 
+            if (TitleBrush != null)
+            {
+                TitleBrush.Dispose();
+                DescriptionBrush.Dispose();
+                BorderPens.Dispose();
+                SelectedBrush.Dispose();
+            }
             TitleBrush = new SolidBrush(this.TitleColor);
             DescriptionBrush = new SolidBrush(this.DescriptionColor);
             BorderPens = new Pen(this.BodyColor);

@@ -243,12 +243,17 @@ namespace Common
                         }
                         break;
                 }
+                outRectangle.Dispose();
+                highlightBrush.Dispose();
+                mShadow.Dispose();
+                mShadowBrush.Dispose();
+                p.Dispose();
             }
             catch
             {
 
             }
-            this.ResumeLayout(false);
+            finally { this.ResumeLayout(false); }
         }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
@@ -294,6 +299,7 @@ namespace Common
                     e.Graphics.DrawString(text, this.Font, drawBrush, rectangle, format);
                 }
             }
+            format.Dispose();
         }
 
         protected override void OnSizeChanged(System.EventArgs e)
@@ -330,6 +336,8 @@ namespace Common
             if (disposing)
             {
                 BtnNormalStateBgImg.Dispose();
+                BtnLightStateBgImg?.Dispose();
+                _path.Dispose();
             }
             base.Dispose(disposing);
         }

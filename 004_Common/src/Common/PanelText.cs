@@ -20,7 +20,7 @@ namespace Common
         public string MessageText
         {
             get => _messageText;
-            set => _messageText = value;
+            set { _messageText = value; Invalidate(); }
         }
 
         private bool _isTitle;
@@ -99,6 +99,8 @@ namespace Common
                 drawFormat.Trimming = StringTrimming.EllipsisWord; 
                 g.DrawString(MessageText, messageFont, Brushes.Blue, MessageTextRect, drawFormat);
             }
+            if (!isTitle)
+                messageFont.Dispose();
         }
     }
 }

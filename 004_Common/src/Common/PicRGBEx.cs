@@ -150,8 +150,9 @@ namespace Common
             {
                 Pen p = new Pen(Color.White, 2);
                 // The frame is drawn before base.OnPaint, so the image and any Paint handlers are
-                // painted over it.
-                pe.Graphics.DrawRectangle(p, pe.ClipRectangle.X + 1, pe.ClipRectangle.Y + 1, pe.ClipRectangle.X + pe.ClipRectangle.Width - 2, pe.ClipRectangle.Y + pe.ClipRectangle.Height - 2);
+                // painted over it. It follows the control's edges, whatever part is repainted.
+                pe.Graphics.DrawRectangle(p, 1, 1, Width - 2, Height - 2);
+                p.Dispose();
             }
             base.OnPaint(pe);
         }

@@ -73,13 +73,15 @@ Description("cplor to show when the button is hovered over.")
             SolidBrush s = new SolidBrush(Color.FromArgb(128, Color.White));
             //画滚动条底色
             e.Graphics.FillRectangle(s, 1, 2, this.Width, this.Height);
+            s.Dispose();
             if (isDraw)
             {
                 Rectangle rec2 = new Rectangle(0, 0, this.Width-1, this.Height-2);
 
-                Pen p = new Pen(new SolidBrush(BoxColor), 1);
+                Pen p = new Pen(BoxColor, 1);
 
                 e.Graphics.DrawRectangle(p, rec2);
+                p.Dispose();
             }
             //计算value所占区域长度
             rec.Width = (int)(rec.Width * ((double)Value / Maximum)) - 4;
@@ -90,6 +92,7 @@ Description("cplor to show when the button is hovered over.")
             // 4 pixels wide.
             SolidBrush drawBrush = new SolidBrush(Color.FromArgb(128, Color.Red));
             e.Graphics.FillRectangle(drawBrush, 1, 2, rec.Width + 8, rec.Height);
+            drawBrush.Dispose();
 
                 base.OnPaint(e);
         }

@@ -137,6 +137,7 @@ namespace Common
             // The layout box is only the measured size, so the text wraps and clips within it.
             _graphics.DrawString(text, font, b, r, sf2);
             b.Dispose();
+            sf2.Dispose();
         }
         /// <summary>
         /// 描边
@@ -149,6 +150,7 @@ namespace Common
             // The smoothing mode stays set on the caller's Graphics after return.
             _graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             _graphics.DrawPolygon(p, _ptArray);
+            p.Dispose();
         }
     }
 
