@@ -42,8 +42,7 @@ namespace ElraTor
             // is matched without regard to case.
             if (!isMaOnlyMode)
             {
-                string[] cmdLineArgs = e.Args;
-                foreach (string arg in cmdLineArgs)
+                foreach (string arg in e.Args)
                 {
                     if (arg.ToLower() == "-top")
                     {
@@ -92,11 +91,11 @@ namespace ElraTor
         private bool IsDuplicateExecution()
         {
             //创建互斥量
-            bool IsAppExisting;
+            bool createdNew;
             // The name is global, so only one instance runs per machine across sessions. Another
             // instance exists when createdNew comes back false.
-            globalMutex = new System.Threading.Mutex(true, "Global\\ElraTorMutex", out IsAppExisting);
-            if (!IsAppExisting)
+            globalMutex = new System.Threading.Mutex(true, "Global\\ElraTorMutex", out createdNew);
+            if (!createdNew)
             {
                 AcLogger.getInstance().OutputLogStrA("ElraTor.exe already exist");
                 return true;

@@ -253,7 +253,7 @@ namespace ElraTor
         {
             if (microphoneDevice != null)
             {
-                microphoneDevice.AudioEndpointVolume.OnVolumeNotification -= new AudioEndpointVolumeNotificationDelegate(AudioEndpoint_ValueChanged);
+                microphoneDevice.AudioEndpointVolume.OnVolumeNotification -= AudioEndpoint_ValueChanged;
             }
 
             base.OnClosed(e);

@@ -29,14 +29,14 @@ namespace ElraTor
                 }
                 catch (Exception ex)
                 {
-                    string restring = ex.Message.ToString();
+                    string message = ex.Message;
                     // These branches depend on the exact websocket-sharp message text. The "not
                     // Open" case also falls into the else below and logs the full exception.
-                    if (restring.Equals("The current state of the connection is not Open."))
+                    if (message.Equals("The current state of the connection is not Open."))
                     {
                         AcLogger.getInstance().OutputLogStrA("Failed to connect to remote host");
                     }
-                    if (restring.Equals("A series of reconnecting has failed."))
+                    if (message.Equals("A series of reconnecting has failed."))
                     {
                         // A fresh WebSocket replaces the old one; handlers are attached again in
                         // InitWebSocket.

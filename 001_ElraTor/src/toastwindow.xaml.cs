@@ -47,9 +47,9 @@ namespace ElraTor
         /// <summary>
         /// content:title+content1+hyperlink+content2
         /// </summary>
-        public ToastWindow(string title, string content1, string content2, string linkText, string url, bool IsWhiteTheme)
+        public ToastWindow(string title, string content1, string content2, string linkText, string url, bool isWhiteTheme)
         {
-            IsLightMode = IsWhiteTheme;
+            IsLightMode = isWhiteTheme;
             InitializeComponent();
             this.url = url;
             TitleTextBlock.Text = title;
@@ -58,7 +58,7 @@ namespace ElraTor
             var hyperlink = new Hyperlink(new Run(linkText)) { NavigateUri = new Uri(url) };
             hyperlink.RequestNavigate += (sender, e) =>
             {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             };
             ContentTextBlock.Inlines.Add(hyperlink);
             ContentTextBlock.Inlines.Add(new Run { Text = content2 });
@@ -76,9 +76,9 @@ namespace ElraTor
         /// <summary>
         /// content:title+l_icon+r_icon+c_icon+content
         /// </summary>
-        public ToastWindow(string title, string content, bool l_icon, bool r_icon, bool c_icon, bool IsWhiteTheme)
+        public ToastWindow(string title, string content, bool l_icon, bool r_icon, bool c_icon, bool isWhiteTheme)
         {
-            IsLightMode = IsWhiteTheme;
+            IsLightMode = isWhiteTheme;
             InitializeComponent();
             TitleTextBlock.Text = title;
 
