@@ -129,15 +129,15 @@ namespace FWUpdater
 
                     //執行檔案
                     exeFilename = szCurrentPath + @"\" + InstallPath.ToString() + "\\" + FileName.ToString();
-                    OutputDebugString("[AC Installer] Install file (" + Count + ") = " + exeFilename.ToString());
-                    pWindow.WriteLogFile(" Install file (" + Count + ") = " + exeFilename.ToString());
+                    OutputDebugString("[AC Installer] Install file (" + Count + ") = " + exeFilename);
+                    pWindow.WriteLogFile(" Install file (" + Count + ") = " + exeFilename);
 
                     // Items without an Item_Reg entry are always installed.
                     bool boolInstall = true;
 
                     if (IndexReg.ToString().CompareTo("NULL") != 0)
                     {
-                        string strLocalVer = GetLocalVersion(IndexReg.ToString(), IndexRegKey.ToString()).ToString();
+                        string strLocalVer = GetLocalVersion(IndexReg.ToString(), IndexRegKey.ToString());
                         if (strLocalVer.CompareTo("0.0.0.0") != 0)
                         {
                             // A malformed version string throws here and is handled by the catch
@@ -146,13 +146,13 @@ namespace FWUpdater
                         }
                         if (boolInstall)
                         {
-                            OutputDebugString("[AC Installer] result = True -- VersionCompare LocalVer: " + strLocalVer.ToString() + " FileVer:" + FileVer.ToString());
-                            pWindow.WriteLogFile(" result = True -- VersionCompare LocalVer: " + strLocalVer.ToString() + " FileVer:" + FileVer.ToString());
+                            OutputDebugString("[AC Installer] result = True -- VersionCompare LocalVer: " + strLocalVer + " FileVer:" + FileVer.ToString());
+                            pWindow.WriteLogFile(" result = True -- VersionCompare LocalVer: " + strLocalVer + " FileVer:" + FileVer.ToString());
                         }
                         else
                         {
-                            OutputDebugString("[AC Installer] result = False -- VersionCompare LocalVer: " + strLocalVer.ToString() + " FileVer:" + FileVer.ToString());
-                            pWindow.WriteLogFile(" result = False -- VersionCompare LocalVer: " + strLocalVer.ToString() + " FileVer:" + FileVer.ToString());
+                            OutputDebugString("[AC Installer] result = False -- VersionCompare LocalVer: " + strLocalVer + " FileVer:" + FileVer.ToString());
+                            pWindow.WriteLogFile(" result = False -- VersionCompare LocalVer: " + strLocalVer + " FileVer:" + FileVer.ToString());
                         }
                     }
 
@@ -163,7 +163,7 @@ namespace FWUpdater
                         m_Process = new Process();
                         // The relative InstallPath resolves against the current directory.
                         m_Process.StartInfo.WorkingDirectory = InstallPath.ToString();
-                        m_Process.StartInfo.FileName = exeFilename.ToString();
+                        m_Process.StartInfo.FileName = exeFilename;
                         m_Process.StartInfo.Arguments = Parameter.ToString();
 
                         // For WebAC in these cultures, "ML" replaces the configured parameters
@@ -214,7 +214,7 @@ namespace FWUpdater
                 OutputDebugString("[AC Installer]  Program.szFrameworkPath = " + szFrameworkPath);
                 pWindow.WriteLogFile("  Program.szFrameworkPath = " + szFrameworkPath);
                 m_Process1 = new Process();
-                m_Process1.StartInfo.WorkingDirectory = szFrameworkPath.ToString();
+                m_Process1.StartInfo.WorkingDirectory = szFrameworkPath;
                 m_Process1.StartInfo.FileName = "ArmourySocketServer.exe";
                 m_Process1.StartInfo.Arguments = "";
                 m_Process1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
-using Microsoft.Win32;
 
 namespace FWUpdater
 {
@@ -13,10 +11,10 @@ namespace FWUpdater
     {
         const string Kernel32dll = "Kernel32.Dll";
 
-        [DllImport(Wow64Interop.Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64DisableWow64FsRedirection")]
+        [DllImport(Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64DisableWow64FsRedirection")]
         public static extern bool DisableWow64FSRedirection(ref IntPtr ptr);
 
-        [DllImport(Wow64Interop.Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64RevertWow64FsRedirection")]
+        [DllImport(Kernel32dll, CharSet = CharSet.Auto, EntryPoint = "Wow64RevertWow64FsRedirection")]
         public static extern bool Wow64RevertWow64FsRedirection(IntPtr ptr);
     }
 }

@@ -65,7 +65,7 @@ namespace FWUpdater
             try
             {
                 TxtGadgetName.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "{0} Installer").Replace("{0}", _ACModelName);
-                InfoBGD_Content.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Install {0} app to set device configurations.").Replace("{0}", _ACModelName); ;
+                InfoBGD_Content.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Install {0} app to set device configurations.").Replace("{0}", _ACModelName);
                 // The version takes the place of {0}, in the English text as in a translation.
                 InfoBGD_Status.Text = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Version: v{0}").Replace("{0}", sVersion.ToString()); 
                 InfoBGD_BtnClose.Content = MultiLang.getInstance().GetLanguageString(ci.Name.ToLower(), "Cancel"); 
@@ -136,9 +136,9 @@ namespace FWUpdater
             // Handlers are attached here, on first render. BtnStart_Click calls RunWorkerAsync, so
             // this must run before it. ContentRendered fires once per window.
             this.worker.WorkerReportsProgress = true;
-            this.worker.DoWork += new DoWorkEventHandler(this.worker_DoWork);  
-            this.worker.ProgressChanged += new ProgressChangedEventHandler(this.worker_ProgressChanged);
-            this.worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.worker_RunWorkerCompleted);
+            this.worker.DoWork += this.worker_DoWork;  
+            this.worker.ProgressChanged += this.worker_ProgressChanged;
+            this.worker.RunWorkerCompleted += this.worker_RunWorkerCompleted;
         }
 
         private void worker_DoWork(object sender, DoWorkEventArgs e)
@@ -264,7 +264,7 @@ namespace FWUpdater
             }
         }
 
-        private void Window_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
         }
