@@ -42,7 +42,7 @@ namespace ArmourySwAgent
         /// <summary>
         /// Zero means the library is not loaded yet; getInstance loads it at most once per process.
         /// </summary>
-        private static IntPtr m_handle = System.IntPtr.Zero;
+        private static IntPtr m_handle = IntPtr.Zero;
 
         private static Thread m_thread = null;
 
@@ -100,7 +100,7 @@ namespace ArmourySwAgent
                 return m_instance;
             }
 
-            if(m_handle == System.IntPtr.Zero)
+            if(m_handle == IntPtr.Zero)
             {
                 // Entry points are bound right after loading, so all five delegates exist whenever
                 // the handle is non-zero.
@@ -156,7 +156,7 @@ namespace ArmourySwAgent
 
             // Each request gets its own thread; earlier threads are not joined, but the steps take
             // turns, each reading the level the last one stored.
-            m_thread = new Thread(new ParameterizedThreadStart(ThreadProc));
+            m_thread = new Thread(ThreadProc);
             m_thread.Start(iFuncId);
         }
 
@@ -169,7 +169,7 @@ namespace ArmourySwAgent
 
             iFuncId = DECELERATE;
 
-            m_thread = new Thread(new ParameterizedThreadStart(ThreadProc));
+            m_thread = new Thread(ThreadProc);
             m_thread.Start(iFuncId);
         }
 
@@ -232,7 +232,7 @@ namespace ArmourySwAgent
                 }
 
                 // On-screen indicator, started with a flag naming the new level.
-                string strAppDir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\FanOSD\\FanOSD.exe";
+                string strAppDir = MODULE_DIR + "\\FanOSD\\FanOSD.exe";
 
                 // A stored value outside 0..3 matches no case but is still written back below.
                 switch(iSpeed)
