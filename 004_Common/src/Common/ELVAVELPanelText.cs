@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using System.ComponentModel.Design.Serialization;
 
 namespace Common
 {
@@ -9,7 +8,7 @@ namespace Common
     {
         public TextBox myELVAVELText;
         public event EventHandler ValueChanged;
-        private MouseButtons myBotton;
+        private MouseButtons pressedButton;
         private int isType;
         public int IsType
         {
@@ -90,7 +89,7 @@ namespace Common
         public void ELVAVELPanelText_MouseClick(object send, MouseEventArgs e)
         {
             // Only a left click toggles the box; other buttons are ignored.
-            if (myBotton == MouseButtons.Left)
+            if (pressedButton == MouseButtons.Left)
             {
                 if (!myELVAVELText.Visible)
                 {
@@ -105,8 +104,8 @@ namespace Common
         protected override void OnPaint(PaintEventArgs e)
         {
             Brush drawBrush = new SolidBrush(Color.White);
-            StringFormat frm = new StringFormat();
-            frm.Alignment = StringAlignment.Center;
+            StringFormat format = new StringFormat();
+            format.Alignment = StringAlignment.Center;
             using (Brush fill = new SolidBrush(Color.FromArgb(128, Color.Firebrick)))
                 e.Graphics.FillRectangle(fill, 0, 0, Width, Height);
             using (Pen border = new Pen(Color.Firebrick))
@@ -123,16 +122,16 @@ namespace Common
                         myELVAVELText.Text,
                         Font,
                         drawBrush,
-                        new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
-                        frm);
+                        new RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
+                        format);
                 }
                 else
                     e.Graphics.DrawString(
                         myELVAVELText.Text,
                         Font,
                         drawBrush,
-                        new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
-                        frm);
+                        new RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
+                        format);
             }
             else
             {
@@ -141,11 +140,11 @@ namespace Common
                     myELVAVELText.Text,
                     Font,
                     drawBrush,
-                    new System.Drawing.RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
-                    frm);
+                    new RectangleF(ClientRectangle.X - 1, ClientRectangle.Y + 2, ClientRectangle.Width, ClientRectangle.Height),
+                    format);
             }
             drawBrush.Dispose();
-            frm.Dispose();
+            format.Dispose();
             base.OnPaint(e);
         }
 
@@ -237,18 +236,18 @@ namespace Common
             if (!string.IsNullOrEmpty(myELVAVELText.Text))
             {
                 int textValue = Convert.ToInt32(myELVAVELText.Text);
-                int temp = textValue % 100;
-                int temp1 = textValue / 100; 
+                int remainder = textValue % 100;
+                int hundreds = textValue / 100; 
                 // A remainder of exactly 50 rounds down, so 1250 -> 1200 and 1251 -> 1300.
                 if (textValue < 5000 && textValue > 200)
                 {
-                    if (temp <= 50)
+                    if (remainder <= 50)
                     {
-                        value = temp1 * 100;
+                        value = hundreds * 100;
                     }
                     else
                     {
-                        value = (temp1 + 1) * 100;
+                        value = (hundreds + 1) * 100;
                     }
                 }
                 if (textValue >= 5000) 
@@ -269,18 +268,18 @@ namespace Common
             if (DPIint < 50)
                 DPIint = 50;
 
-            int temp = DPIint % 50;
-            int temp1 = DPIint / 50;
-            int temp2 = 0;
-            if (temp <= 25)
+            int remainder = DPIint % 50;
+            int steps = DPIint / 50;
+            int snapped = 0;
+            if (remainder <= 25)
             {
-                temp2 = temp1 * 50;
+                snapped = steps * 50;
             }
             else
             {
-                temp2 = (temp1 + 1) * 50;
+                snapped = (steps + 1) * 50;
             }
-            return temp2 = (temp2 - 50) / 50;
+            return (snapped - 50) / 50;
         }
         /// <summary>
         /// Snaps to 600 steps and writes the snapped DPI back through the ref. Only 7800..10800
@@ -292,20 +291,20 @@ namespace Common
                 DPIint = 50;
                 
                 int val = 0;
-                int temp = DPIint % 600;
-                int temp1 = DPIint / 600;
-                int temp2 = 0;
-                if (temp <= 300)
+                int remainder = DPIint % 600;
+                int steps = DPIint / 600;
+                int snapped = 0;
+                if (remainder <= 300)
                 {
-                    temp2 = temp1 * 600;
+                    snapped = steps * 600;
                 }
                 else
                 {
-                    temp2 = (temp1 + 1) * 600;
+                    snapped = (steps + 1) * 600;
                 }
              
-            DPIint = temp2;
-            switch (temp2)
+            DPIint = snapped;
+            switch (snapped)
             {
                 case 7800:
                     val = 144;
@@ -497,7 +496,7 @@ namespace Common
         {
             // Recorded here because MouseClick uses this value to decide whether to toggle the
             // box.
-            myBotton = e.Button;
+            pressedButton = e.Button;
             base.OnMouseDown(e);
         }
 

@@ -13,13 +13,13 @@ namespace Common
         public static Bitmap GetResBitmap(string str)
         {
             // This returns null when no resource name matches, and callers then get a null bitmap.
-            Stream ss = FindStream(str);
+            Stream stream = FindStream(str);
 
-            if (ss == null) return null;
+            if (stream == null) return null;
 
             // The true argument turns on colour correction. The stream is not closed here, because
             // GDI+ needs it open while the bitmap lives.
-            return new Bitmap(ss, true);
+            return new Bitmap(stream, true);
         }
 
         /// <summary>
@@ -31,15 +31,15 @@ namespace Common
         {
             // This is the assembly containing this code, not the caller's. The match is exact and
             // case-sensitive.
-            Assembly asmly = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
 
-            string[] sNs = asmly.GetManifestResourceNames();//名称的集合
+            string[] names = assembly.GetManifestResourceNames();//名称的集合
 
-            foreach (string ss in sNs)
+            foreach (string name in names)
             {
-                if (ss == str)
+                if (name == str)
                 {
-                    return asmly.GetManifestResourceStream(ss);//得到要的项
+                    return assembly.GetManifestResourceStream(name);//得到要的项
                 }
             }
             return null;

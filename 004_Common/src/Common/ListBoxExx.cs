@@ -115,10 +115,10 @@ namespace Common
             // Allowed characters are the CJK range, underscore, ASCII letters and digits, plus
             // backspace (8). Once the weighted length would pass 15, the key is refused unless it
             // is backspace.
-            var regex1 = new System.Text.RegularExpressions.Regex(@"^[一-龥_a-zA-Z0-9]+$");
+            var allowed = new System.Text.RegularExpressions.Regex(@"^[一-龥_a-zA-Z0-9]+$");
             if (IsHanZi(e) <= 15)
             {
-                if (!regex1.IsMatch(e.KeyChar.ToString()))
+                if (!allowed.IsMatch(e.KeyChar.ToString()))
                 {
                     if (e.KeyChar == 8)
                     {
@@ -171,11 +171,11 @@ namespace Common
             }
 
             char c;
-            string sss = txtEdit.Text.Remove(txtEdit.SelectionStart, txtEdit.SelectionLength);
-            for (int i = 0; i < sss.Length; i++)
+            string textLeft = txtEdit.Text.Remove(txtEdit.SelectionStart, txtEdit.SelectionLength);
+            for (int i = 0; i < textLeft.Length; i++)
             {
 
-                c = sss[i];
+                c = textLeft[i];
 
                 // The else-if chain counts each character once.
                 if (regexZiMu.IsMatch(c.ToString()))

@@ -53,13 +53,13 @@ namespace PSoC1_USB_Bootloader_Host
         /// update the content of .iic file
         /// </summary>
         /// <param name="filePath">The file to update</param>
-        /// <param name="devocePath">The device path</param>
+        /// <param name="devicePath">The device path</param>
         /// <returns>
         /// 0 - means successful
         /// 1 - means failed in the connecting step
         /// 2 - means failed in the entering bootloader step
         /// </returns>
-        int UpdateFirmware(string filePath, string devocePath);
+        int UpdateFirmware(string filePath, string devicePath);
 
         /// <summary>
         /// This Event rises when the updating-step is changed
