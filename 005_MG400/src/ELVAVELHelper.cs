@@ -563,18 +563,18 @@ namespace MG400
         public void StructConventListEntity(GLOAB_SETTING gloab_setting, ref AdvancedSettingEntity AdSetting)
         {
             ConventByte(gloab_setting.dpiMask, ref AdSetting);
-            AdSetting.AngleSnapping = (int)gloab_setting.optical_AngleSnap;
-            AdSetting.CurrentDPILevel = (int)gloab_setting.dpi_gear;
-            AdSetting.ReportRate = (int)gloab_setting.report_rate;
-            AdSetting.Height = (int)gloab_setting.optical_lift_cutoff;
+            AdSetting.AngleSnapping = gloab_setting.optical_AngleSnap;
+            AdSetting.CurrentDPILevel = gloab_setting.dpi_gear;
+            AdSetting.ReportRate = gloab_setting.report_rate;
+            AdSetting.Height = gloab_setting.optical_lift_cutoff;
 
             // dpi_class must have at least 5 entries, and only dpi_x is read. The fifth entry
             // fills DPISnapSwich.
-            AdSetting.DPIOne = (int)gloab_setting.dpi_class[0].dpi_x;
-            AdSetting.DPITwo = (int)gloab_setting.dpi_class[1].dpi_x;
-            AdSetting.DPIThree = (int)gloab_setting.dpi_class[2].dpi_x;
-            AdSetting.DPIFour = (int)gloab_setting.dpi_class[3].dpi_x;
-            AdSetting.DPISnapSwich = (int)gloab_setting.dpi_class[4].dpi_x;
+            AdSetting.DPIOne = gloab_setting.dpi_class[0].dpi_x;
+            AdSetting.DPITwo = gloab_setting.dpi_class[1].dpi_x;
+            AdSetting.DPIThree = gloab_setting.dpi_class[2].dpi_x;
+            AdSetting.DPIFour = gloab_setting.dpi_class[3].dpi_x;
+            AdSetting.DPISnapSwich = gloab_setting.dpi_class[4].dpi_x;
 
         }
 

@@ -80,35 +80,35 @@ namespace MG400
         /// <summary>
         /// 文件位置
         /// </summary>
-        public static string GT300ALanFolderDir = Application.StartupPath.ToString() + @"\MG628UA\DataFile\GT300LanguageFile";
+        public static string GT300ALanFolderDir = Application.StartupPath + @"\MG628UA\DataFile\GT300LanguageFile";
         public static string GT300AUserLanFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UA\GT300LanguageFile";
-        public static string GT300AXMLFolderDir = Application.StartupPath.ToString() + @"\MG628UA\DataFile\GT300XMLFile";
+        public static string GT300AXMLFolderDir = Application.StartupPath + @"\MG628UA\DataFile\GT300XMLFile";
         public static string GT300AUserXMLFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UA\GT300XMLFile";
-        public static string GT300ADataBaseFileDir = Application.StartupPath.ToString() + @"\MG628UA\DataFile\GT300XMLFile\DataBase.xml";
+        public static string GT300ADataBaseFileDir = Application.StartupPath + @"\MG628UA\DataFile\GT300XMLFile\DataBase.xml";
         public static string GT300AUserDataBaseFileDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UA\GT300XMLFile\DataBase.xml";
 
         /// <summary>
         /// Unlike the other variants, this language folder sits directly under the startup folder.
         /// </summary>
-        public static string GT300CLanFolderDir = Application.StartupPath.ToString() + @"\LanguageFile";
+        public static string GT300CLanFolderDir = Application.StartupPath + @"\LanguageFile";
         public static string GT300CUserLanFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UC\GT300LanguageFile";
-        public static string GT300CXMLFolderDir = Application.StartupPath.ToString() + @"\MG628UC\DataFile\GT300XMLFile";
+        public static string GT300CXMLFolderDir = Application.StartupPath + @"\MG628UC\DataFile\GT300XMLFile";
         public static string GT300CUserXMLFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UC\GT300XMLFile";
-        public static string GT300CDataBaseFileDir = Application.StartupPath.ToString() + @"\MG628UC\DataFile\GT300XMLFile\DataBase.xml";
+        public static string GT300CDataBaseFileDir = Application.StartupPath + @"\MG628UC\DataFile\GT300XMLFile\DataBase.xml";
         public static string GT300CUserDataBaseFileDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\MG628UC\GT300XMLFile\DataBase.xml"; 
 
         /// <summary>
         /// These are instance fields with the same values in every instance, unlike the static A
         /// and C paths.
         /// </summary>
-        public string GT300BLanFolderDir = Application.StartupPath.ToString() + @"\DataFile\GT300LanguageFile";
+        public string GT300BLanFolderDir = Application.StartupPath + @"\DataFile\GT300LanguageFile";
         public string GT300BUserLanFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\GT300LanguageFile";
-        public string GT300BXMLFolderDir = Application.StartupPath.ToString() + @"\DataFile\GT300XMLFile";
+        public string GT300BXMLFolderDir = Application.StartupPath + @"\DataFile\GT300XMLFile";
         public string GT300BUserXMLFolderDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\GT300XMLFile";
-        public string GT300BDataBaseFileDir = Application.StartupPath.ToString() + @"\DataFile\GT300XMLFile\DataBase.xml";
+        public string GT300BDataBaseFileDir = Application.StartupPath + @"\DataFile\GT300XMLFile\DataBase.xml";
         public string GT300BUserDataBaseFileDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\ASUSMU201GDriver\GT300XMLFile\DataBase.xml";
 
-        public static string GT300FW = Application.StartupPath.ToString() + @"\firmware.dld";
+        public static string GT300FW = Application.StartupPath + @"\firmware.dld";
 
         /// <summary>
         /// 语言选择
@@ -223,13 +223,10 @@ namespace MG400
         public void InitFile(List<CommonEntity> ConfigList, AdvancedSettingEntity AdSetting, LEDentity myLedEntity)
         {
             //对文件夹进行设置，确定文件夹的位置
-            if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+            if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
             {
                 // Device type UA uses the A paths; every other type uses the B paths. This
                 // overload has no C branch.
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300AXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300ALanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300ADataBaseFileDir);
 
                 // On Vista and later, profiles live in the per-user folders. Folders are created
                 // and seeded from the install copies only when missing, so user edits survive.
@@ -245,7 +242,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300AXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -254,7 +251,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
                     else
                     {
@@ -262,7 +259,7 @@ namespace MG400
                         // files. Updated install language files therefore replace the per-user
                         // copies, while extra user files stay.
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -270,7 +267,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300ADataBaseFileDir, tempDataBasePath);
                     }
                     // From here on, every read and write goes to the per-user folders.
                     GT300CurrentDir = GT300AUserXMLFolderDir;
@@ -281,10 +278,10 @@ namespace MG400
                 {
                     // Before Vista, the install folder is used directly. Only the profile folder
                     // is created; the language folder must already be there.
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300AXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300AXMLFolderDir);
                     }
                     GT300CurrentDir = GT300AXMLFolderDir;
                     GT300LanCurrentDir = GT300ALanFolderDir;
@@ -293,9 +290,6 @@ namespace MG400
             }
             else
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300BXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300BLanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300BDataBaseFileDir);
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
                     string tempConfigPath = GT300BUserXMLFolderDir;
@@ -308,7 +302,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300BXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -317,12 +311,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -330,7 +324,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300BDataBaseFileDir, tempDataBasePath);
                     }
 
                     GT300CurrentDir = GT300BUserXMLFolderDir;
@@ -339,10 +333,10 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300BXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300BXMLFolderDir);
                     }
                     GT300CurrentDir = GT300BXMLFolderDir;
                     GT300LanCurrentDir = GT300BLanFolderDir;
@@ -392,7 +386,7 @@ namespace MG400
                 UpdateCurrentProfile(AppticonCurrentDir, ConfigList, AdSetting, myLedEntity, Count);
             }
 
-            if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+            if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
             {
 
                 string DefaultXMLDir = GT300CurrentDir + "//Default.xml";
@@ -428,11 +422,8 @@ namespace MG400
         public void InitFile(string ProfileName, List<CommonEntity> ConfigList, AdvancedSettingEntity AdSetting, LEDentity myLedEntity)
         {
             //对文件夹进行设置，确定文件夹的位置
-            if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+            if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300AXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300ALanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300ADataBaseFileDir);
 
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
@@ -446,7 +437,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300AXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -455,12 +446,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -468,7 +459,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300ADataBaseFileDir, tempDataBasePath);
                     }
                     GT300CurrentDir = GT300AUserXMLFolderDir;
                     GT300LanCurrentDir = GT300AUserLanFolderDir;
@@ -476,21 +467,18 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300AXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300AXMLFolderDir);
                     }
                     GT300CurrentDir = GT300AXMLFolderDir;
                     GT300LanCurrentDir = GT300ALanFolderDir;
                     GT300CurrentDataBaseDir = GT300ADataBaseFileDir;
                 }
             }
-            else if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UC)
+            else if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UC)
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300CXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300CLanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300CDataBaseFileDir);
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
                     string tempConfigPath = GT300CUserXMLFolderDir;
@@ -503,7 +491,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300CXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -512,12 +500,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300CLanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300CLanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -525,7 +513,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300CDataBaseFileDir, tempDataBasePath);
                     }
 
                     GT300CurrentDir = GT300CUserXMLFolderDir;
@@ -534,10 +522,10 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300CXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300CXMLFolderDir);
                     }
                     GT300CurrentDir = GT300CXMLFolderDir;
                     GT300LanCurrentDir = GT300CLanFolderDir;
@@ -546,9 +534,6 @@ namespace MG400
             }
             else
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300BXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300BLanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300BDataBaseFileDir);
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
                     string tempConfigPath = GT300BUserXMLFolderDir;
@@ -561,7 +546,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300BXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -570,12 +555,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -583,7 +568,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300BDataBaseFileDir, tempDataBasePath);
                     }
 
                     GT300CurrentDir = GT300BUserXMLFolderDir;
@@ -592,10 +577,10 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300BXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300BXMLFolderDir);
                     }
                     GT300CurrentDir = GT300BXMLFolderDir;
                     GT300LanCurrentDir = GT300BLanFolderDir;
@@ -629,7 +614,7 @@ namespace MG400
                 UpdateCurrentProfile(FileString, ConfigList, AdSetting, myLedEntity, Count);
             }
 
-            if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+            if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
             {
 
                 string DefaultXMLDir = GT300CurrentDir + "//Default.xml";
@@ -639,7 +624,7 @@ namespace MG400
                     System.IO.File.Copy(Application.StartupPath + @"\MG628UA\DataFile\GT300XMLFile\Default.xml", DefaultXMLDir);
                 }
             }
-            else if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UC)
+            else if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UC)
             {
                 string DefaultXMLDir = GT300CurrentDir + "//DefaultC.xml";
                 if (!System.IO.File.Exists(DefaultXMLDir))
@@ -668,11 +653,8 @@ namespace MG400
         public void InitFile(List<CommonEntity> ConfigList, AdvancedSettingEntity AdSetting, LEDentity myLedEntity, string ProfileName)
         {
             //对文件夹进行设置，确定文件夹的位置
-            if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+            if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300AXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300ALanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300ADataBaseFileDir);
 
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
@@ -686,7 +668,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300AXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -695,12 +677,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300ALanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -708,7 +690,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300ADataBaseFileDir, tempDataBasePath);
                     }
                     GT300CurrentDir = GT300AUserXMLFolderDir;
                     GT300LanCurrentDir = GT300AUserLanFolderDir;
@@ -716,21 +698,18 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300AXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300AXMLFolderDir);
                     }
                     GT300CurrentDir = GT300AXMLFolderDir;
                     GT300LanCurrentDir = GT300ALanFolderDir;
                     GT300CurrentDataBaseDir = GT300ADataBaseFileDir;
                 }
             }
-            else if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UC)
+            else if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UC)
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300CXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300CLanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300CDataBaseFileDir);
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
                     string tempConfigPath = GT300CUserXMLFolderDir;
@@ -743,7 +722,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300CXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -752,12 +731,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300CLanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300CLanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -765,7 +744,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300CDataBaseFileDir, tempDataBasePath);
                     }
 
                     GT300CurrentDir = GT300CUserXMLFolderDir;
@@ -774,10 +753,10 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300CXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300CXMLFolderDir);
                     }
                     GT300CurrentDir = GT300CXMLFolderDir;
                     GT300LanCurrentDir = GT300CLanFolderDir;
@@ -786,9 +765,6 @@ namespace MG400
             }
             else
             {
-                StringBuilder GTsBXmlfolderdir = new StringBuilder(GT300BXMLFolderDir);
-                StringBuilder GTsBLanfolderdir = new StringBuilder(GT300BLanFolderDir);
-                StringBuilder GTsBDatafolderdir = new StringBuilder(GT300BDataBaseFileDir);
                 if (StIsHighSystemVersion()) //判断系统是否是VSTA或者是WIN7以上系统
                 {
                     string tempConfigPath = GT300BUserXMLFolderDir;
@@ -801,7 +777,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempConfigPath);
                         //复制文件
-                        CopyFolder(GTsBXmlfolderdir.ToString(), tempConfigPath);
+                        CopyFolder(GT300BXMLFolderDir, tempConfigPath);
                     }
 
                     //如果该文件夹不存在，则创建文件夹
@@ -810,12 +786,12 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempLangPath);
                         //复制文件
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
                     else
                     {
                         System.IO.Directory.CreateDirectory(tempLangPath);
-                        CopyFolder(GTsBLanfolderdir.ToString(), tempLangPath);
+                        CopyFolder(GT300BLanFolderDir, tempLangPath);
                     }
 
                     if (System.IO.Directory.Exists(tempDataBasePath))
@@ -823,7 +799,7 @@ namespace MG400
                         //创建该文件夹
                         System.IO.Directory.CreateDirectory(tempDataBasePath);
                         //复制文件
-                        CopyFolder(GTsBDatafolderdir.ToString(), tempDataBasePath);
+                        CopyFolder(GT300BDataBaseFileDir, tempDataBasePath);
                     }
 
                     GT300CurrentDir = GT300BUserXMLFolderDir;
@@ -832,10 +808,10 @@ namespace MG400
                 }
                 else
                 {
-                    if (!System.IO.Directory.Exists(GTsBXmlfolderdir.ToString()))
+                    if (!System.IO.Directory.Exists(GT300BXMLFolderDir))
                     {
                         //创建该文件夹
-                        System.IO.Directory.CreateDirectory(GTsBXmlfolderdir.ToString());
+                        System.IO.Directory.CreateDirectory(GT300BXMLFolderDir);
                     }
                     GT300CurrentDir = GT300BXMLFolderDir;
                     GT300LanCurrentDir = GT300BLanFolderDir;
@@ -910,7 +886,7 @@ namespace MG400
                     AppticonCurrentDir = GT300CurrentDir + "//" + ProfileName+ ".xml";
                 }
 
-                if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+                if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
                 {
 
                     string DefaultXMLDir = GT300CurrentDir + "//Default.xml";
@@ -920,7 +896,7 @@ namespace MG400
                         System.IO.File.Copy(Application.StartupPath + @"\MG628UA\DataFile\GT300XMLFile\Default.xml", DefaultXMLDir);
                     }
                 }
-                else if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UC)
+                else if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UC)
                 {
                     string DefaultXMLDir = GT300CurrentDir + "//DefaultC.xml";
                     if (!System.IO.File.Exists(DefaultXMLDir))
@@ -1005,7 +981,7 @@ namespace MG400
             {
                 // The DPI string is rewritten only when the stored type differs from type. The
                 // DriverType attribute itself is left unchanged.
-                if (xnup.Attributes["DriverType"].Value.ToString() != type.ToString())
+                if (xnup.Attributes["DriverType"].Value != type.ToString())
                 {
                     if (xnDPI != null)
                     {
@@ -1175,7 +1151,7 @@ namespace MG400
 
                 // Default level codes differ by device type. Each string carries four level codes
                 // plus the snap value, in the same layout as the AdSetting string above.
-                if ((int)DeviceInfo._628HID.MyDeviceType == (int)HIDClass.DeviceType.UA)
+                if (DeviceInfo._628HID.MyDeviceType == HIDClass.DeviceType.UA)
                     ConfigArray.Add("15 31 63 127 15");
                 else
                     ConfigArray.Add("18 36 73 115 18");
@@ -1853,7 +1829,7 @@ namespace MG400
                 {
                     foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
-                        if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
+                        if (node.Attributes["MacroName"].Value == mst.MacroName.ToString())
                         {
                             xn.RemoveChild(node);
                         }
@@ -1907,8 +1883,8 @@ namespace MG400
         public void ModifyProfileMacro(MacroStruct mst, string AppticonCurrentDir)
         {
             int macro = 0;
-            bool flag = false;
-            bool flag2 = false;
+            bool checkIdClash = false;
+            bool found = false;
             XmlDocument xmlDocReadXml = new XmlDocument();
             xmlDocReadXml.XmlResolver = null;
             xmlDocReadXml.Load(AppticonCurrentDir);
@@ -1917,13 +1893,13 @@ namespace MG400
             {
                 foreach (XmlNode node in xn)
                 {
-                    if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
+                    if (node.Attributes["MacroName"].Value == mst.MacroName.ToString())
                     {
-                        // Setting both flags makes later entries be checked for an ID clash (flag)
-                        // and stops a new entry from being appended (flag2).
+                        // Setting both flags makes later entries be checked for an ID clash and
+                        // stops a new entry from being appended.
                         macro = mst.MacroID;
-                        flag2 = true;
-                        flag = true;
+                        found = true;
+                        checkIdClash = true;
                         string key = string.Empty;
                         node.Attributes["MacroID"].Value = mst.MacroID.ToString();
                         for (int i = 0; i < mst.KeyList.Count; i++)
@@ -1937,20 +1913,20 @@ namespace MG400
                             CNode.InnerText = key.Trim();
                         }
                     }
-                    else if (flag)
+                    else if (checkIdClash)
                     {
                         // After the renamed macro is found, the first later entry that already
                         // uses the same MacroID is marked unapplied, and the search stops. Entries
                         // before the match are never checked.
                         if (node.Attributes["MacroID"].Value == macro.ToString())
                         {
-                            flag = false;
+                            checkIdClash = false;
                             node.Attributes["Apply"].Value = "0";
                         }
                     }
                 }
                 // No entry with this name: the macro is appended as applied.
-                if (!flag2)
+                if (!found)
                 {
                     XmlElement macroroot = xmlDocReadXml.CreateElement("MacroRoot");
                     macroroot.SetAttribute("MacroName", mst.MacroName);
@@ -1990,7 +1966,7 @@ namespace MG400
                 {
                     foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
-                        if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
+                        if (node.Attributes["MacroName"].Value == mst.MacroName.ToString())
                         {
                             xn.RemoveChild(node);
                         }
@@ -2093,11 +2069,11 @@ namespace MG400
                 {
                     foreach (XmlNode node in xn.ChildNodes.Cast<XmlNode>().ToList())
                     {
-                        if (node.Attributes["MacroID"].Value.ToString() == mst.MacroID.ToString())
+                        if (node.Attributes["MacroID"].Value == mst.MacroID.ToString())
                         {
                             xn.RemoveChild(node);
                         }
-                        else if (node.Attributes["MacroName"].Value.ToString() == mst.MacroName.ToString())
+                        else if (node.Attributes["MacroName"].Value == mst.MacroName.ToString())
                         {
                             xn.RemoveChild(node);
                         }
@@ -2168,7 +2144,7 @@ namespace MG400
                     foreach (XmlNode node in xn)
                     {
                         // Every entry named oldName is renamed.
-                        if (node.Attributes["MacroName"].Value.ToString() == oldName)
+                        if (node.Attributes["MacroName"].Value == oldName)
                         {
                             node.Attributes["MacroName"].Value = mst.MacroName;
                         }
@@ -2355,7 +2331,7 @@ namespace MG400
                 {
                     // Mode text is one of the four old labels or the LightMode name the writers
                     // store. Anything else leaves MyLEDentity's default mode.
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    switch (LedNode.Attributes["MyLightMode"].Value)
                     {
                         case "关闭":
                             MyLEDentity.Mode = LEDentity.LightMode.Off;
@@ -2389,12 +2365,12 @@ namespace MG400
 
             if (MacroNode != null)
             {
-                foreach (XmlNode ss in MacroNode)
+                foreach (XmlNode macroNode in MacroNode)
                 {
                     // One MacroStruct is added per matching button per Macro child. Two buttons
                     // bound to the same macro ID add it twice. MacroCmdSave is never cleared here,
                     // so repeated reads also accumulate.
-                    foreach (XmlNode dds in ss)
+                    foreach (XmlNode keysNode in macroNode)
                     {
                         foreach (CommonEntity entity in MyConfigEntity)
                         {
@@ -2403,14 +2379,14 @@ namespace MG400
                             {
                                 // For macro buttons (UsingID 0xF0–0xF3), UsingDataOne holds the
                                 // macro ID, compared as text with the MacroID attribute.
-                                if (entity.UsingDataOne.ToString() == ss.Attributes["MacroID"].Value)
+                                if (entity.UsingDataOne.ToString() == macroNode.Attributes["MacroID"].Value)
                                 {
                                     MacroStruct mst = new MacroStruct();
                                     // TrimEnd drops a trailing space so the split gives no empty
                                     // last key.
-                                    String[] value = dds.InnerText.TrimEnd().Split(' ');
-                                    mst.MacroName = ss.Attributes["MacroName"].Value;
-                                    mst.MacroID = Convert.ToInt16(ss.Attributes["MacroID"].Value);
+                                    String[] value = keysNode.InnerText.TrimEnd().Split(' ');
+                                    mst.MacroName = macroNode.Attributes["MacroName"].Value;
+                                    mst.MacroID = Convert.ToInt16(macroNode.Attributes["MacroID"].Value);
                                     mst.KeyList = new ArrayList(value);
                                     MacroCmdSave.Add(mst);
                                 }
@@ -2517,7 +2493,7 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    switch (LedNode.Attributes["MyLightMode"].Value)
                     {
                         case "关闭":
                             MyLEDentity.Mode = LEDentity.LightMode.Off;
@@ -2549,9 +2525,9 @@ namespace MG400
 
             if (MacroNode != null)
             {
-                foreach (XmlNode ss in MacroNode)
+                foreach (XmlNode macroNode in MacroNode)
                 {
-                    foreach (XmlNode dds in ss)
+                    foreach (XmlNode keysNode in macroNode)
                     {
                         foreach (CommonEntity entity in MyConfigEntity)
                         {
@@ -2561,16 +2537,16 @@ namespace MG400
                                 // This variant matches macros by name against the button's
                                 // ConfigName rather than by ID, and takes only entries whose Apply
                                 // is "1".
-                                if (entity.ConfigName.ToString() == ss.Attributes["MacroName"].Value)
+                                if (entity.ConfigName.ToString() == macroNode.Attributes["MacroName"].Value)
                                 {
-                                    if (ss.Attributes["Apply"] != null)
+                                    if (macroNode.Attributes["Apply"] != null)
                                     {
-                                        if (ss.Attributes["Apply"].Value == "1")
+                                        if (macroNode.Attributes["Apply"].Value == "1")
                                         {                                            
                                                 MacroStruct mst = new MacroStruct();
-                                                String[] value = dds.InnerText.TrimEnd().Split(' ');
-                                                mst.MacroName = ss.Attributes["MacroName"].Value;
-                                                mst.MacroID = Convert.ToInt16(ss.Attributes["MacroID"].Value);
+                                                String[] value = keysNode.InnerText.TrimEnd().Split(' ');
+                                                mst.MacroName = macroNode.Attributes["MacroName"].Value;
+                                                mst.MacroID = Convert.ToInt16(macroNode.Attributes["MacroID"].Value);
                                                 mst.KeyList = new ArrayList(value);
                                                 MacroCmdSave.Add(mst);                                            
                                            
@@ -2714,7 +2690,7 @@ namespace MG400
             {
                 if (LedNode.Attributes["MyLightMode"] != null)
                 {
-                    switch (LedNode.Attributes["MyLightMode"].Value.ToString())
+                    switch (LedNode.Attributes["MyLightMode"].Value)
                     {
                         case "关闭":
                             MyLEDentity.Mode = LEDentity.LightMode.Off;
@@ -2748,19 +2724,19 @@ namespace MG400
             {
                 // This variant ignores button assignments. Every macro with Apply "1" is returned,
                 // tagged with Mode. Entries without Apply are skipped.
-                foreach (XmlNode ss in MacroNode)
+                foreach (XmlNode macroNode in MacroNode)
                 {
-                    if (ss.Attributes["Apply"] != null)
+                    if (macroNode.Attributes["Apply"] != null)
                     {
-                        if (ss.Attributes["Apply"].Value == "1")
+                        if (macroNode.Attributes["Apply"].Value == "1")
                         {
                             MacroStruct mst = new MacroStruct();
                             mst.Mode = Mode;
                             // InnerText of the MacroRoot joins all its children's text. Trim
                             // removes edge spaces before splitting.
-                            String[] value = ss.InnerText.Trim().Split(' ');
-                            mst.MacroName = ss.Attributes["MacroName"].Value;
-                            mst.MacroID = Convert.ToInt16(ss.Attributes["MacroID"].Value);
+                            String[] value = macroNode.InnerText.Trim().Split(' ');
+                            mst.MacroName = macroNode.Attributes["MacroName"].Value;
+                            mst.MacroID = Convert.ToInt16(macroNode.Attributes["MacroID"].Value);
                             mst.KeyList = new ArrayList(value);
                             MacroCmdSave.Add(mst);   
                         }
@@ -2794,15 +2770,15 @@ namespace MG400
             if (MacroNode != null)
             {
 
-                foreach (XmlNode ss in MacroNode)
+                foreach (XmlNode macroNode in MacroNode)
                 {
-                    if (ss.Attributes["MacroName"] != null)
+                    if (macroNode.Attributes["MacroName"] != null)
                     {
-                        if (ss.Attributes["MacroName"].Value == Name)
+                        if (macroNode.Attributes["MacroName"].Value == Name)
                         {
-                            String[] value = ss.InnerText.Split(' ');
-                            mst.MacroName = ss.Attributes["MacroName"].Value;
-                            mst.MacroID = Convert.ToInt16(ss.Attributes["MacroID"].Value);
+                            String[] value = macroNode.InnerText.Split(' ');
+                            mst.MacroName = macroNode.Attributes["MacroName"].Value;
+                            mst.MacroID = Convert.ToInt16(macroNode.Attributes["MacroID"].Value);
                             mst.KeyList = new ArrayList(value);
 
                         }
@@ -2830,17 +2806,17 @@ namespace MG400
 
             if (MacroNode != null)
             {
-                foreach (XmlNode ss in MacroNode)
+                foreach (XmlNode macroNode in MacroNode)
                 {
-                    if (ss.Attributes["Apply"] != null)
+                    if (macroNode.Attributes["Apply"] != null)
                     {
                         // Only applied macros are listed; entries without Apply are skipped.
-                        if (ss.Attributes["Apply"].Value == "1")
+                        if (macroNode.Attributes["Apply"].Value == "1")
                         {
                             MacroStruct mst = new MacroStruct();
-                            String[] value = ss.InnerText.Split(' ');
-                            mst.MacroName = ss.Attributes["MacroName"].Value;
-                            mst.MacroID = Convert.ToInt16(ss.Attributes["MacroID"].Value);
+                            String[] value = macroNode.InnerText.Split(' ');
+                            mst.MacroName = macroNode.Attributes["MacroName"].Value;
+                            mst.MacroID = Convert.ToInt16(macroNode.Attributes["MacroID"].Value);
                             mst.KeyList = new ArrayList(value);
                             List.Add(mst);
                         }

@@ -102,7 +102,7 @@ namespace MG400
             //将窗体放置最前端
             IntPtr hForeWnd = FileIO.GetForegroundWindow(); //当前窗口句柄 
             int dwCurID = FileIO.GetCurrentThreadId();
-            int dwForeID = int.Parse(FileIO.GetWindowThreadProcessId(hForeWnd, IntPtr.Zero).ToString());
+            int dwForeID = FileIO.GetWindowThreadProcessId(hForeWnd, IntPtr.Zero);
             // Attaching to the foreground thread's input lets BringWindowToTop take effect; the
             // attachment is undone right after.
             FileIO.AttachThreadInput(dwCurID, dwForeID, true);

@@ -70,8 +70,8 @@ namespace MG400.子界面
         /// <summary>
         /// 防止UpdateTool调用
         /// </summary>
-        /// <param name="Hidde"></param>
-        public ELVAVELFirmwareUp(bool Hidde)
+        /// <param name="hidden"></param>
+        public ELVAVELFirmwareUp(bool hidden)
         {
             InitializeComponent();
             Control.CheckForIllegalCrossThreadCalls = false;
@@ -119,7 +119,7 @@ namespace MG400.子界面
                 OpenFileDialog openfileDialog1 = new OpenFileDialog();
                 openfileDialog1.Title = "Open";
                 openfileDialog1.Filter = "(*.dld)|*.dld";
-                openfileDialog1.InitialDirectory = Application.StartupPath.ToString();
+                openfileDialog1.InitialDirectory = Application.StartupPath;
                 if (openfileDialog1.ShowDialog() == DialogResult.OK)
                 {
                     fName = openfileDialog1.FileName;
@@ -178,13 +178,13 @@ namespace MG400.子界面
             sendData[2] = 0xaa;
             sendData[3] = 0xbb;
 
-            bool issend = _myhid628.SendToDevice64(sendData);
+            _myhid628.SendToDevice64(sendData);
             // Fixed 10-second wait for the mouse to leave its application firmware before the
             // bootloader is polled.
             Thread.Sleep(10000);
-            BooderLoadMode();
+            BootloaderMode();
         }
-        public void BooderLoadMode()
+        public void BootloaderMode()
         { 
              // Both lists register PnP callbacks, so a device arrival can also set devicePath
              // between polls, not only the SetDevice call in the loop.
@@ -223,38 +223,28 @@ namespace MG400.子界面
              
               if (isFind)
               {
-                  if (isFind)
+                  // Handlers are attached before UpdateFirmware so the first callback can size
+                  // the bar: HexDataCheckSum sets Maximum, UpdateUIDelegate advances Value.
+                  Bootloader.HexDataCheckSum += UpdateProgressBarCount;
+                  Bootloader.UpdateUIDelegate += UpdateProgressBarIndex;
+                  int ihr = Bootloader.UpdateFirmware(fName, devicePath);
+                  // The exit runs through Invoke so it happens on the UI thread.
+                  if (!SUCCEEDED(ihr))
                   {
-                      // Handlers are attached before UpdateFirmware so the first callback can size
-                      // the bar: HexDataCheckSum sets Maximum, UpdateUIDelegate advances Value.
-                      Bootloader.HexDataCheckSum += new PSoC1_USB_Bootloader_Host.CUSBBootloader.UpdateUI(UpDateProgreessBarCount);
-                      Bootloader.UpdateUIDelegate += new PSoC1_USB_Bootloader_Host.CUSBBootloader.UpdateUI(UpDateProgreessBarIndex);
-                      int ihr = Bootloader.UpdateFirmware(fName, devicePath);
-                      // The exit runs through Invoke so it happens on the UI thread.
-                      if (!SUCCEEDED(ihr))
+                      this.Invoke(new EventHandler((e, m) =>
                       {
-                          this.Invoke(new EventHandler((e, m) =>
-                          {
-                              Environment.Exit(ExitCodeFail); 
-                          }));
-                      }
-                      else
-                      {
+                          Environment.Exit(ExitCodeFail); 
+                      }));
+                  }
+                  else
+                  {
 
-                          this.Invoke(new EventHandler((e, m) => { Environment.Exit(ExitCodeSuccess); }));
-                      }
+                      this.Invoke(new EventHandler((e, m) => { Environment.Exit(ExitCodeSuccess); }));
                   }
               }
               else 
               {
-                  if (TimeCount == 0)
-                  {
-                      Environment.Exit(ExitCodeFail);
-                  }
-                  else
-                  {
-                      Environment.Exit(ExitCodeFail); 
-                  }
+                  Environment.Exit(ExitCodeFail);
               }
         }
         #region HID--CYUSB
@@ -295,14 +285,14 @@ namespace MG400.子界面
             {
                 // The same ID pair is looked up in both the CyUSB and the HID list.
                 if (_cyDevices.Count > 0)
-                    _cyDevice = _cyDevices[Convert.ToInt32("0x0B05", 16), Convert.ToInt32("0x1A2B", 16)] as CyUSBDevice;
+                    _cyDevice = _cyDevices[0x0B05, 0x1A2B] as CyUSBDevice;
                 if (_hidDevices.Count > 0)
-                    _hidDevice = _hidDevices[Convert.ToInt32("0x0B05", 16), Convert.ToInt32("0x1A2B", 16)] as CyHidDevice;
+                    _hidDevice = _hidDevices[0x0B05, 0x1A2B] as CyHidDevice;
                 if (_cyDevice == null)
-                    _cyDevice = _cyDevices[Convert.ToInt32("0x0B05", 16), Convert.ToInt32("0x1A2B", 16)] as CyUSBDevice;
+                    _cyDevice = _cyDevices[0x0B05, 0x1A2B] as CyUSBDevice;
                 if (_hidDevice == null)
                 {
-                    _hidDevice = _hidDevices[Convert.ToInt32("0x0B05", 16), Convert.ToInt32("0x1A2B", 16)] as CyHidDevice;
+                    _hidDevice = _hidDevices[0x0B05, 0x1A2B] as CyHidDevice;
                     // HID devices are present but none matches the pair, so both lists are rebuilt
                     // with fresh callbacks.
                     if (_hidDevices.Count > 0 && _hidDevice == null) //占用情况
@@ -343,7 +333,7 @@ namespace MG400.子界面
         /// Switches from the prompt view to the progress view and disables both buttons while the
         /// image is written.
         /// </summary>
-        public void UpDateProgreessBarCount(int Count)
+        public void UpdateProgressBarCount(int Count)
         {
             this.Invoke(new EventHandler((e, m) =>
             {
@@ -366,7 +356,7 @@ namespace MG400.子界面
         /// Index is added to Value, not assigned. The label shows Value as a share of Maximum:
         /// Maximum 200 and Value 50 give 0.5 per step and 25%.
         /// </summary>
-        public void UpDateProgreessBarIndex(int Index)
+        public void UpdateProgressBarIndex(int Index)
         {
             this.Invoke(new EventHandler((e, m) => 
             {

@@ -1,4 +1,0 @@
-// MyMacros.cs names this namespace in a using; nothing in it is used.
-namespace Basic
-{
-}
