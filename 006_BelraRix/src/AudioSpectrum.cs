@@ -25,7 +25,7 @@ namespace BelraRix
         }
 
         /// <summary>
-        /// Fires AudioApectrum_Tick on a thread-pool thread every m_iInterval milliseconds while
+        /// Fires AudioSpectrum_Tick on a thread-pool thread every m_iInterval milliseconds while
         /// switched on.
         /// </summary>
         System.Timers.Timer tAudioSpectrum = null;
@@ -101,7 +101,7 @@ namespace BelraRix
                 // Create a Timer with a Interval
                 tAudioSpectrum = new System.Timers.Timer();
                 // Hook up the Elapsed event for the timer.
-                tAudioSpectrum.Elapsed += new System.Timers.ElapsedEventHandler(AudioApectrum_Tick);
+                tAudioSpectrum.Elapsed += new System.Timers.ElapsedEventHandler(AudioSpectrum_Tick);
                 tAudioSpectrum.Interval = m_iInterval;
                 tAudioSpectrum.Stop();
 
@@ -109,10 +109,10 @@ namespace BelraRix
                 // stays referenced.
                 m_wasapiProc = new WASAPIPROC(Process);
 
-                BASS_DEVICEINFO[] deviceInfoArray1 = Bass.BASS_GetDeviceInfos();
-                for (int i = 0; i < deviceInfoArray1.Length; i++)
+                BASS_DEVICEINFO[] bassDeviceInfos = Bass.BASS_GetDeviceInfos();
+                for (int i = 0; i < bassDeviceInfos.Length; i++)
                 {
-                    BASS_DEVICEINFO deviceInfo = deviceInfoArray1[i];
+                    BASS_DEVICEINFO deviceInfo = bassDeviceInfos[i];
                     // The default output is matched to a WASAPI loopback device by comparing the
                     // BASS driver string with the WASAPI device id.
                     if (deviceInfo.IsDefault)
@@ -122,11 +122,11 @@ namespace BelraRix
                     }
                 }
 
-                BASS_WASAPI_DEVICEINFO[] deviceInfoArray = BassWasapi.BASS_WASAPI_GetDeviceInfos();
+                BASS_WASAPI_DEVICEINFO[] wasapiDeviceInfos = BassWasapi.BASS_WASAPI_GetDeviceInfos();
                 int iCount = BassWasapi.BASS_WASAPI_GetDeviceCount();
                 for (int i = 0; i < iCount; i++)
                 {
-                    BASS_WASAPI_DEVICEINFO deviceInfoWasapi = deviceInfoArray[i];
+                    BASS_WASAPI_DEVICEINFO deviceInfoWasapi = wasapiDeviceInfos[i];
                     // Only enabled loopback entries qualify, so the capture records what is being
                     // played rather than a microphone.
                     if (deviceInfoWasapi.IsEnabled && deviceInfoWasapi.IsLoopback)
@@ -147,7 +147,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
             }
         }
 
@@ -165,10 +165,10 @@ namespace BelraRix
                     string strDefaultAudioName = "";
                     int iDefaultAudioIndex = 0;
 
-                    BASS_DEVICEINFO[] deviceInfoArray1 = Bass.BASS_GetDeviceInfos();
-                    for (int i = 0; i < deviceInfoArray1.Length; i++)
+                    BASS_DEVICEINFO[] bassDeviceInfos = Bass.BASS_GetDeviceInfos();
+                    for (int i = 0; i < bassDeviceInfos.Length; i++)
                     {
-                        BASS_DEVICEINFO deviceInfo = deviceInfoArray1[i];
+                        BASS_DEVICEINFO deviceInfo = bassDeviceInfos[i];
                         if (deviceInfo.IsDefault)
                         {
                             strDefaultDeviceId = deviceInfo.driver;
@@ -176,11 +176,11 @@ namespace BelraRix
                         }
                     }
 
-                    BASS_WASAPI_DEVICEINFO[] deviceInfoArray = BassWasapi.BASS_WASAPI_GetDeviceInfos();
+                    BASS_WASAPI_DEVICEINFO[] wasapiDeviceInfos = BassWasapi.BASS_WASAPI_GetDeviceInfos();
                     int iCount = BassWasapi.BASS_WASAPI_GetDeviceCount();
                     for (int i = 0; i < iCount; i++)
                     {
-                        BASS_WASAPI_DEVICEINFO deviceInfoWasapi = deviceInfoArray[i];
+                        BASS_WASAPI_DEVICEINFO deviceInfoWasapi = wasapiDeviceInfos[i];
                         if (deviceInfoWasapi.IsEnabled && deviceInfoWasapi.IsLoopback)
                         {
                             if (strDefaultDeviceId.Equals(deviceInfoWasapi.id))
@@ -243,7 +243,7 @@ namespace BelraRix
             catch (Exception ex)
             {
                 m_ScanThread = null;
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
             }
         }
 
@@ -302,7 +302,7 @@ namespace BelraRix
             }
             catch (Exception val)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + val.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + val.Message);
                 return null;
             }
 
@@ -363,7 +363,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
                 return "";
             }
 
@@ -416,7 +416,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
                 return "";
             }
 
@@ -511,11 +511,11 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
             }
         }
 
-        private void AudioApectrum_Tick(object sender, EventArgs e)
+        private void AudioSpectrum_Tick(object sender, EventArgs e)
         {
             // A tick that comes while the last one still runs is skipped, so they never share
             // the list and the FFT buffer.
@@ -602,7 +602,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
             }
             finally { Monitor.Exit(m_spectrumDataList); }
         }

@@ -80,7 +80,7 @@ namespace BelraRix
                 string strDefaultAudioName = "";
 
                 tAudioSpectrum = new System.Timers.Timer();
-                tAudioSpectrum.Elapsed += new ElapsedEventHandler(AudioApectrum_Tick);
+                tAudioSpectrum.Elapsed += new ElapsedEventHandler(AudioSpectrum_Tick);
                 tAudioSpectrum.Interval = m_iInterval;
                 tAudioSpectrum.Stop();
 
@@ -125,7 +125,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][Init] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][Init] Exception: " + ex.Message);
             }
         }
 
@@ -208,7 +208,7 @@ namespace BelraRix
             catch (Exception ex)
             {
                 m_ScanThread = null;
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][ScanAudioThread] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][ScanAudioThread] Exception: " + ex.Message);
             }
         }
 
@@ -256,7 +256,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][ParseXml] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][ParseXml] Exception: " + ex.Message);
                 return null;
             }
 
@@ -314,7 +314,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][GenerateXml] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][GenerateXml] Exception: " + ex.Message);
                 return "";
             }
             strXml = xmlDoc.OuterXml;
@@ -366,7 +366,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][GenerateXml] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][GenerateXml] Exception: " + ex.Message);
                 return "";
             }
             strXml = xmlDoc.OuterXml;
@@ -442,7 +442,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][Set] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][Set] Exception: " + ex.Message);
             }
         }
 
@@ -452,7 +452,7 @@ namespace BelraRix
         /// Nothing is sent until ParseXml has succeeded at least once, because m_xmlInfo stays null
         /// until then.
         /// </summary>
-        private void AudioApectrum_Tick(object sender, EventArgs e)
+        private void AudioSpectrum_Tick(object sender, EventArgs e)
         {
             // A tick that comes while the last one still runs is skipped, so they never share
             // the list and the spectrum field.
@@ -463,7 +463,7 @@ namespace BelraRix
 
                 if (m_xmlInfo == null)
                 {
-                    ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] XML Info = NULL");
+                    ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioSpectrum_Tick] XML Info = NULL");
                     return;
                 }
 
@@ -472,7 +472,7 @@ namespace BelraRix
                 int iRet = BassWasapi.BASS_WASAPI_GetData(m_fFFT, (int)BASSData.BASS_DATA_FFT2048);
                 if (iRet < -1)
                 {
-                    ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] BASS_WASAPI_GetData = false");
+                    ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioSpectrum_Tick] BASS_WASAPI_GetData = false");
                     BassWasapi.BASS_WASAPI_Stop(false);
                     return;
                 }
@@ -521,8 +521,8 @@ namespace BelraRix
 
                 byte[] sendbytes = Encoding.UTF8.GetBytes(strSendMessage);
 
-                if (m_socket == null) ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] Socket = NULL");
-                if (m_socket != null && !m_socket.Connected) ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] Connected = FALSE");
+                if (m_socket == null) ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioSpectrum_Tick] Socket = NULL");
+                if (m_socket != null && !m_socket.Connected) ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioSpectrum_Tick] Connected = FALSE");
                 if (m_socket != null && m_socket.Connected) m_socket.Send(sendbytes, sendbytes.Length, SocketFlags.None);
 
                 m_spectrumDataList.Clear();
@@ -534,7 +534,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioApectrum_Tick] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_M704][AudioSpectrum_Tick] Exception: " + ex.Message);
             }
             finally { Monitor.Exit(m_spectrumDataList); }
         }

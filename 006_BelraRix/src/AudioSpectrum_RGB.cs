@@ -94,7 +94,7 @@ namespace BelraRix
 
                 // 初始化
                 tAudioSpectrum = new System.Timers.Timer();
-                tAudioSpectrum.Elapsed += new System.Timers.ElapsedEventHandler(AudioApectrum_Tick);
+                tAudioSpectrum.Elapsed += new System.Timers.ElapsedEventHandler(AudioSpectrum_Tick);
                 // The timer fires every 60 ms. It is stopped here and started only by Set(true).
                 tAudioSpectrum.Interval = m_iInterval;
                 tAudioSpectrum.Stop();
@@ -144,7 +144,7 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][Init] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][Init] Exception: " + e.Message);
             }
         }
 
@@ -239,7 +239,7 @@ namespace BelraRix
             catch (Exception e)
             {
                 m_ScanThread = null;
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][ScanAudioThread] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][ScanAudioThread] Exception: " + e.Message);
             }
         }
 
@@ -296,7 +296,7 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][ParseXml] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][ParseXml] Exception: " + e.Message);
                 return null;
             }
 
@@ -359,7 +359,7 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][GenerateXml] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][GenerateXml] Exception: " + e.Message);
                 return "";
             }
 
@@ -413,7 +413,7 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][GenerateXml] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][GenerateXml] Exception: " + e.Message);
                 return "";
             }
 
@@ -499,13 +499,13 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][Set] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][Set] Exception: " + e.Message);
             }
         }
         #endregion
 
         #region Private event
-        private void AudioApectrum_Tick(object sender, EventArgs e)
+        private void AudioSpectrum_Tick(object sender, EventArgs e)
         {
             // A tick that comes while the last one still runs is skipped, so they never share
             // the list, the FFT buffer and the request.
@@ -518,7 +518,7 @@ namespace BelraRix
                 // serial come from it.
                 if (m_xmlInfo == null)
                 {
-                    ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] XML Info = NULL");
+                    ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] XML Info = NULL");
                     return;
                 }
 
@@ -528,7 +528,7 @@ namespace BelraRix
 
                 if (ret < -1)
                 {
-                    ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] BASS_WASAPI_GetData = false");
+                    ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] BASS_WASAPI_GetData = false");
                     BassWasapi.BASS_WASAPI_Stop(false);
 
                     return;
@@ -584,8 +584,8 @@ namespace BelraRix
                 string strXml = GenerateXml(m_xmlInfo);
 
                 byte[] bytes = Encoding.UTF8.GetBytes(strXml);
-                if (m_socket == null) ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] Socket = NULL");
-                if (m_socket != null && !m_socket.Connected) ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] Connected = FALSE");
+                if (m_socket == null) ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] Socket = NULL");
+                if (m_socket != null && !m_socket.Connected) ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] Connected = FALSE");
                 if (m_socket != null && m_socket.Connected) m_socket.Send(bytes, bytes.Length, SocketFlags.None);
 
                 m_spectrumDataList.Clear();
@@ -601,7 +601,7 @@ namespace BelraRix
             }
             catch (Exception exp)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioApectrum_Tick] Exception: " + exp.Message.ToString());
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] Exception: " + exp.Message);
             }
             finally { Monitor.Exit(m_spectrumDataList); }
         }

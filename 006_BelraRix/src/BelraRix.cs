@@ -17,7 +17,7 @@ namespace BelraRix
         /// <summary>
         /// Clients connect to this fixed port.
         /// </summary>
-        int m_iProt = 8885;
+        int m_iPort = 8885;
         Socket m_sServer = null;
         Socket m_clientSocket = null;
 
@@ -63,7 +63,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[BelraRix] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[BelraRix] Exception: " + ex.Message);
             }
         }
 
@@ -76,7 +76,7 @@ namespace BelraRix
             // Binding to loopback accepts only local clients. If the port is already in use, Bind
             // throws, and the constructor's catch logs the error and leaves the form running with
             // no listener.
-            m_sServer.Bind(new IPEndPoint(localhostAddr, m_iProt));
+            m_sServer.Bind(new IPEndPoint(localhostAddr, m_iPort));
 
             //Start listening...
             m_sServer.Listen(10);

@@ -83,7 +83,7 @@ namespace BelraRix
 			}
 			catch (Exception e)
 			{
-				ACLog.getInstance().WriteLog("[ConvertImageToBinary][ParseXml] Exception: " + e.Message.ToString());
+				ACLog.getInstance().WriteLog("[ConvertImageToBinary][ParseXml] Exception: " + e.Message);
 				return null;
 			}
 			return xmlInfo;
@@ -138,7 +138,7 @@ namespace BelraRix
 			}
 			catch (Exception e)
 			{
-				ACLog.getInstance().WriteLog("[ConvertImageToBinary][GenerateXml] Exception: " + e.Message.ToString());
+				ACLog.getInstance().WriteLog("[ConvertImageToBinary][GenerateXml] Exception: " + e.Message);
 				return "";
 			}
 		}
@@ -169,7 +169,7 @@ namespace BelraRix
 			}
 			catch (Exception e)
 			{
-				ACLog.getInstance().WriteLog("[ConvertImageToBinary][ThreadRun] Exception: " + e.Message.ToString());
+				ACLog.getInstance().WriteLog("[ConvertImageToBinary][ThreadRun] Exception: " + e.Message);
 			}
 		}
 
@@ -347,7 +347,7 @@ namespace BelraRix
 			catch (Exception e)
 			{
 				strResult = "";
-				ACLog.getInstance().WriteLog("[ConvertImageToBinary][GetBinaryFile] Exception: " + e.Message.ToString());
+				ACLog.getInstance().WriteLog("[ConvertImageToBinary][GetBinaryFile] Exception: " + e.Message);
 			}
 
 			return strResult;
@@ -463,7 +463,7 @@ namespace BelraRix
             }
             catch (Exception e)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary][GetBinaryFile_OnlyData] Exception: " + e.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary][GetBinaryFile_OnlyData] Exception: " + e.Message);
             }
 
             return strResult;
@@ -570,7 +570,7 @@ namespace BelraRix
 			}
 			catch (Exception e)
 			{
-				ACLog.getInstance().WriteLog("[ConvertImageToBinary][LoadGif] Exception: " + e.Message.ToString());
+				ACLog.getInstance().WriteLog("[ConvertImageToBinary][LoadGif] Exception: " + e.Message);
 			}
 			finally
 			{

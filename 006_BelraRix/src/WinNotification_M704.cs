@@ -116,7 +116,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[WinNotofication][PaserXml] Exception = " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[WinNotofication][PaserXml] Exception = " + ex.Message);
             }
             return xmlInfo;
         }
@@ -185,7 +185,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[WinNotofication][GenerateXml] Exception = " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[WinNotofication][GenerateXml] Exception = " + ex.Message);
             }
             return strXml;
         }
@@ -341,7 +341,7 @@ namespace BelraRix
             }
             catch ( Exception ex)
             {
-                ACLog.getInstance().WriteLog("[WinNotofication][OnTimedEvent] Exception = " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[WinNotofication][OnTimedEvent] Exception = " + ex.Message);
             }
         }
     }

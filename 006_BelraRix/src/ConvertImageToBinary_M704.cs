@@ -85,7 +85,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ParseXml] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ParseXml] Exception: " + ex.Message);
                 return null;
             }
             
@@ -146,7 +146,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GenerateXml] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GenerateXml] Exception: " + ex.Message);
                 // On failure an empty string is returned, and ThreadRun then sends zero bytes.
                 return "";
             }
@@ -175,7 +175,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ThreadRun] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][ThreadRun] Exception: " + ex.Message);
             }
         }
 
@@ -355,7 +355,7 @@ namespace BelraRix
             catch (Exception ex)
             {
                 strOutPath = "";
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GetBinaryFile] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GetBinaryFile] Exception: " + ex.Message);
             }
             return strOutPath;
         }
@@ -486,7 +486,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GetBinaryFile_OnlyData] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][GetBinaryFile_OnlyData] Exception: " + ex.Message);
             }
             return strOutPath;
         }        
@@ -569,7 +569,7 @@ namespace BelraRix
             }
             catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][LoadGif] Exception: " + ex.Message.ToString());
+                ACLog.getInstance().WriteLog("[ConvertImageToBinary_M704][LoadGif] Exception: " + ex.Message);
             }
             finally
             {
