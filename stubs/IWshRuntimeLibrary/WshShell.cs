@@ -7,9 +7,9 @@ namespace IWshRuntimeLibrary
 {
     public class WshShell
     {
-        public object CreateShortcut(string PathLink)
+        public object CreateShortcut(string pathLink)
         {
-            return new WshShortcut(PathLink);
+            return new WshShortcut(pathLink);
         }
 
         private class WshShortcut : IWshShortcut

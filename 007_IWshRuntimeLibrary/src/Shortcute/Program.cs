@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using Microsoft.Win32;
 
 namespace Shortcute
 {
@@ -24,16 +25,16 @@ namespace Shortcute
             // Registry32 view is opened and the subkey path itself names WOW6432Node, so the key
             // read is the 32-bit redirected one; a missing key or value is logged as a failure and
             // no shortcut is written.
-            var REG = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            var REG_SubKey = REG.OpenSubKey(@"SOFTWARE\WOW6432Node\BRIVERIA\ArmouryDevice");
-            if (REG_SubKey == null || REG_SubKey.GetValue("Installation location") == null)
+            var localMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+            var deviceKey = localMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\BRIVERIA\ArmouryDevice");
+            if (deviceKey == null || deviceKey.GetValue("Installation location") == null)
             {
                 OutputDebugString("[AC Installer] create shorcut fail.  no installation location");
                 return;
             }
-            string M_Directory = REG_SubKey.GetValue("Installation location").ToString();
-            string Locate = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-            string IniFile = Locate + @"\Setup.ini";
+            string installDir = deviceKey.GetValue("Installation location").ToString();
+            string exeDir = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            string iniFile = exeDir + @"\Setup.ini";
             // Capacity 256 must match the size passed to GetPrivateProfileString; longer names are
             // truncated.
             StringBuilder DeviceName = new StringBuilder(256);
@@ -41,10 +42,10 @@ namespace Shortcute
 
             // An absent INI file, section or key leaves DeviceName empty, so the target falls back
             // to View\HomePage.exe with no device folder.
-            GetPrivateProfileString("Device", "Name", "", DeviceName, 256, IniFile);
+            GetPrivateProfileString("Device", "Name", "", DeviceName, 256, iniFile);
             //第一個是Section名稱,第二個是Key的名稱,第三個先寫"",第四個是指key的值，第五個是指值的containter字數，第六個是指檔案的位置
 
-            LinkPath = (Locate + @"\shortcut.lnk");
+            LinkPath = exeDir + @"\shortcut.lnk";
             // Only shortcut creation and saving are guarded; any failure is logged, not rethrown.
             try
             {
@@ -52,8 +53,8 @@ namespace Shortcute
                 var shortcut = (IWshRuntimeLibrary.IWshShortcut)shell.CreateShortcut(LinkPath);
 
                 // Example: install C:\Suite and device X give C:\Suite\View\X\HomePage.exe.
-                shortcut.TargetPath = M_Directory + @"\View\" + DeviceName + @"\HomePage.exe";
-                shortcut.WorkingDirectory = M_Directory + @"\View\" + DeviceName;
+                shortcut.TargetPath = installDir + @"\View\" + DeviceName + @"\HomePage.exe";
+                shortcut.WorkingDirectory = installDir + @"\View\" + DeviceName;
                 // Nothing reaches disk until Save.
                 shortcut.Save();
                 OutputDebugString("[AC Installer] create shorcut success.  "+ LinkPath);
