@@ -61,17 +61,17 @@ namespace MG400
                 char c1 = s1[index1];
                 char c2 = s2[index2];
 
-                char[] str1 = new char[len1];
-                int   str1_len = 0;
-                char[] str2 = new char[len2];
-                int   str2_len = 0;
+                char[] run1 = new char[len1];
+                int   run1Length = 0;
+                char[] run2 = new char[len2];
+                int   run2Length = 0;
 
                 // A run grows while each next character has the same digit-ness as its first
                 // character. It stops at the end of the string, where the index moves past the
                 // last character.
                 do
                 {
-                    str1[str1_len++] = c1;
+                    run1[run1Length++] = c1;
                     index1++;
                     if (index1 < len1)
                     {
@@ -82,11 +82,11 @@ namespace MG400
                         break;
                     }
 
-                } while (char.IsDigit(c1) == char.IsDigit(str1[0]));
+                } while (char.IsDigit(c1) == char.IsDigit(run1[0]));
 
                 do
                 {
-                    str2[str2_len++] = c2;
+                    run2[run2Length++] = c2;
                     index2++;
                     if (index2 < len2)
                     {
@@ -97,22 +97,22 @@ namespace MG400
                         break;
                     }
 
-                } while (char.IsDigit(c2) == char.IsDigit(str2[0]));
+                } while (char.IsDigit(c2) == char.IsDigit(run2[0]));
 
-                string item1_string = new string(str1);
-                string item2_string = new string(str2);
+                string run1Text = new string(run1);
+                string run2Text = new string(run2);
                 int result;
                 // A number is compared only when both runs are digits. A digit run against a text
                 // run falls back to ordinal string comparison.
-                if (char.IsDigit(str1[0]) && char.IsDigit(str2[0]))
+                if (char.IsDigit(run1[0]) && char.IsDigit(run2[0]))
                 {
-                    long tmpNum1 = Convert.ToInt64(item1_string);
-                    long tmpNum2 = Convert.ToInt64(item2_string); ;
-                    result = tmpNum1.CompareTo(tmpNum2);
+                    long number1 = Convert.ToInt64(run1Text);
+                    long number2 = Convert.ToInt64(run2Text);
+                    result = number1.CompareTo(number2);
                 }
                 else
                 {
-                    result = item1_string.CompareTo(item2_string);
+                    result = run1Text.CompareTo(run2Text);
                 }
 
                 if (result != 0)
@@ -218,26 +218,26 @@ namespace MG400
         public void FontSetting(System.Collections.ArrayList myFonts)
         {
 
-            foreach (Object fo in myFonts)
+            foreach (Object control in myFonts)
             {
 
-                if (fo != null)
+                if (control != null)
                 {
-                    if (fo is ImageButton)
+                    if (control is ImageButton)
                     {
-                        ImageButton item1 = fo as ImageButton;
-                        item1.Font = new Font(MyXML.fontname, (float)MyXML.fontsize);
+                        ImageButton button = control as ImageButton;
+                        button.Font = new Font(MyXML.fontname, MyXML.fontsize);
                     }
 
-                    if (fo is Common.ELVAVELLabelEx)
+                    if (control is Common.ELVAVELLabelEx)
                     {
-                        Common.ELVAVELLabelEx myLabel = fo as Common.ELVAVELLabelEx;
-                        myLabel.Font = new Font(MyXML.fontname, (float)MyXML.fontsize);
+                        Common.ELVAVELLabelEx myLabel = control as Common.ELVAVELLabelEx;
+                        myLabel.Font = new Font(MyXML.fontname, MyXML.fontsize);
                     }
-                    if (fo is Common.LabelEx)
+                    if (control is Common.LabelEx)
                     {
-                        Common.LabelEx keybutton = fo as Common.LabelEx;
-                        keybutton.Font = new Font(MyXML.fontname, (float)MyXML.fontsize);
+                        Common.LabelEx keybutton = control as Common.LabelEx;
+                        keybutton.Font = new Font(MyXML.fontname, MyXML.fontsize);
                     }
 
                 }
@@ -267,7 +267,7 @@ namespace MG400
                 item.AutoSize = false;
                 item.Size = new Size(menuWH, 22);
                 item.TextAlign = System.Drawing.ContentAlignment.TopLeft;
-                item.Font = new Font(MyXML.fontname, (float)MyXML.fontsize + 1.2F, FontStyle.Regular);
+                item.Font = new Font(MyXML.fontname, MyXML.fontsize + 1.2F, FontStyle.Regular);
                 // The flag selects the longer Japanese and French sub-item text only under the
                 // item with this name. It is reset at the end of each top-level item.
                 if (item.Name == "toolComputerFunction")
@@ -311,7 +311,7 @@ namespace MG400
                             break;
                     }
 
-                    lv1.Font = new Font(MyXML.fontname, (float)MyXML.fontsize + 1.2F, FontStyle.Regular);
+                    lv1.Font = new Font(MyXML.fontname, MyXML.fontsize + 1.2F, FontStyle.Regular);
                 }
 
                 ComputerFunction = false;
@@ -327,34 +327,33 @@ namespace MG400
         /// 2, and spaces, punctuation and Latin-1 symbols count 0. For example, "A中1" gives 1 + 2 +
         /// 1 = 4.
         /// </summary>
-        public int IsHanZi(String STR)
+        public int IsHanZi(String text)
         {
             int count = 0;
-            Regex reg = new Regex(@"^[^\x00-\xff]");
-            Regex ENG = new Regex("^[a-zA-Z]");
-            Regex REW = new Regex("^[0-9]");
+            Regex wide = new Regex(@"^[^\x00-\xff]");
+            Regex letter = new Regex("^[a-zA-Z]");
+            Regex digit = new Regex("^[0-9]");
 
-            int count1 = 0;
-            int count2 = 0;
+            int narrowWidth = 0;
+            int wideWidth = 0;
 
-            string item = STR;
-            for (int i = 0; i < item.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                char myitem = item[i];
-                if (ENG.IsMatch(myitem.ToString()))
+                char c = text[i];
+                if (letter.IsMatch(c.ToString()))
                 {
-                    count1 += 1;
+                    narrowWidth += 1;
                 }
-                else if (reg.IsMatch(myitem.ToString()))
+                else if (wide.IsMatch(c.ToString()))
                 {
-                    count2 += 2;
+                    wideWidth += 2;
                 }
-                else if(REW.IsMatch(myitem.ToString()))
+                else if(digit.IsMatch(c.ToString()))
                 {
-                    count1 += 1;
+                    narrowWidth += 1;
                 }
             }
-            count = count1 + count2;
+            count = narrowWidth + wideWidth;
 
             return count;
 
@@ -371,13 +370,13 @@ namespace MG400
                 // and 0x15 gives "F/W 0.1.5". A value of 0x1000 or more matches no length and
                 // leaves the label unchanged. A Ver of zero or less also leaves the label
                 // untouched.
-                char[] _Vers = Ver.ToString("x2").ToCharArray();
-                if (_Vers.Length == 3)
-                    labFWVer.Text = "F/W " + _Vers[0] + "." + _Vers[1] + "." + _Vers[2];
-                if (_Vers.Length == 2)
-                    labFWVer.Text = "F/W 0." + _Vers[0] + "." + _Vers[1];
-                if (_Vers.Length == 1)
-                    labFWVer.Text = "F/W 0.0." + _Vers[0];
+                char[] digits = Ver.ToString("x2").ToCharArray();
+                if (digits.Length == 3)
+                    labFWVer.Text = "F/W " + digits[0] + "." + digits[1] + "." + digits[2];
+                if (digits.Length == 2)
+                    labFWVer.Text = "F/W 0." + digits[0] + "." + digits[1];
+                if (digits.Length == 1)
+                    labFWVer.Text = "F/W 0.0." + digits[0];
             }
         }
 
@@ -388,13 +387,13 @@ namespace MG400
             // Otherwise it uses the same digit-per-part format as the Label overload.
             if (Ver > 0)
             {
-                char[] _Vers = Ver.ToString("x2").ToCharArray();
-                if (_Vers.Length == 3)
-                    fwStr = "F/W " + _Vers[0] + "." + _Vers[1] + "." + _Vers[2];
-                if (_Vers.Length == 2)
-                    fwStr = "F/W 0." + _Vers[0] + "." + _Vers[1];
-                if (_Vers.Length == 1)
-                    fwStr = "F/W 0.0." + _Vers[0];
+                char[] digits = Ver.ToString("x2").ToCharArray();
+                if (digits.Length == 3)
+                    fwStr = "F/W " + digits[0] + "." + digits[1] + "." + digits[2];
+                if (digits.Length == 2)
+                    fwStr = "F/W 0." + digits[0] + "." + digits[1];
+                if (digits.Length == 1)
+                    fwStr = "F/W 0.0." + digits[0];
             }
             return fwStr;
         }
@@ -418,15 +417,10 @@ namespace MG400
         /// </summary>
         public void ConventByte(byte byData, ref Common.AdvancedSettingEntity ad)
         {
-            int temp1 = (byData & (1 << 0)) == (1 << 0) ? 1 : 0;
-            int temp2 = (byData & (1 << 1)) == (1 << 1) ? 1 : 0;
-            int temp3 = (byData & (1 << 2)) == (1 << 2) ? 1 : 0;
-            int temp4 = (byData & (1 << 3)) == (1 << 3) ? 1 : 0;
-
-            ad.DPILv1State = temp1;
-            ad.DPILv2State = temp2;
-            ad.DPILv3State = temp3;
-            ad.DPILv4State = temp4;
+            ad.DPILv1State = (byData & (1 << 0)) == (1 << 0) ? 1 : 0;
+            ad.DPILv2State = (byData & (1 << 1)) == (1 << 1) ? 1 : 0;
+            ad.DPILv3State = (byData & (1 << 2)) == (1 << 2) ? 1 : 0;
+            ad.DPILv4State = (byData & (1 << 3)) == (1 << 3) ? 1 : 0;
         }
 
 
@@ -434,7 +428,7 @@ namespace MG400
         //將Byte
         public int FanZhuan(bool yes, ushort Value)
         {
-            int temp1;
+            int swapped;
             //YES = DPI 寫入ROG 為 True
             if (yes)
             {
@@ -442,17 +436,17 @@ namespace MG400
                 // 0x12, so the result is 0x3412.
                 byte me1 = (Byte)(Value << 0);
                 byte me2 = (Byte)((Value) >> (0x8));
-                temp1 = me1 * 256 + me2;
+                swapped = me1 * 256 + me2;
             }
             //NO
             else
             {
                 byte me1 = (Byte)(Value << 0);
                 byte me2 = (Byte)((Value) >> (0x8));
-                temp1 = me1 * 256 + me2;
+                swapped = me1 * 256 + me2;
             }
 
-            return temp1;
+            return swapped;
         }
 
 
@@ -647,11 +641,11 @@ namespace MG400
                 if (!Myxml.IsMacro(MyXML.AppticonCurrentDir, items.MacroID))
                 {
                     OutBuff[1] = 0xFC;
-                    OutBuff[2] = (byte)1;
+                    OutBuff[2] = 1;
                     OutBuff[3] = (byte)items.MacroID;
                     DeviceInfo._628HID.myMouseMacroData.Clear();
                     DeviceInfo._628HID.SendToDevice64(OutBuff);
-                    System.Threading.Thread.Sleep(100);
+                    Thread.Sleep(100);
                 }
             }
         }
@@ -822,41 +816,41 @@ namespace MG400
             // every other level gets 0x01. Bytes 4 and 5 carry the same value.
             for (int DPILevel = 1; DPILevel <= 5; DPILevel++)
             {
-                byte[] DPI1 = new byte[65];
-                DPI1[1] = 0x09;
-                DPI1[3] = (byte)DPILevel;
+                byte[] dpiCommand = new byte[65];
+                dpiCommand[1] = 0x09;
+                dpiCommand[3] = (byte)DPILevel;
 
 
                 if (AdSetting.CurrentDPILevel == DPILevel - 1)
-                    DPI1[2] = (byte)0x04;
+                    dpiCommand[2] = 0x04;
                 else//關閉
-                    DPI1[2] = 0x01;
+                    dpiCommand[2] = 0x01;
 
                 switch (DPILevel)
                 {
                     case 1:
-                        DPI1[4] = (byte)AdSetting.DPIOne;
-                        DPI1[5] = (byte)AdSetting.DPIOne;
+                        dpiCommand[4] = (byte)AdSetting.DPIOne;
+                        dpiCommand[5] = (byte)AdSetting.DPIOne;
                         break;
                     case 2:
-                        DPI1[4] = (byte)AdSetting.DPITwo;
-                        DPI1[5] = (byte)AdSetting.DPITwo;
+                        dpiCommand[4] = (byte)AdSetting.DPITwo;
+                        dpiCommand[5] = (byte)AdSetting.DPITwo;
                         break;
                     case 3:
-                        DPI1[4] = (byte)AdSetting.DPIThree;
-                        DPI1[5] = (byte)AdSetting.DPIThree;
+                        dpiCommand[4] = (byte)AdSetting.DPIThree;
+                        dpiCommand[5] = (byte)AdSetting.DPIThree;
                         break;
                     case 4:
-                        DPI1[4] = (byte)AdSetting.DPIFour;
-                        DPI1[5] = (byte)AdSetting.DPIFour;
+                        dpiCommand[4] = (byte)AdSetting.DPIFour;
+                        dpiCommand[5] = (byte)AdSetting.DPIFour;
                         break;
                     case 5:
-                        DPI1[4] = (byte)AdSetting.DPISnapSwich;
-                        DPI1[5] = (byte)AdSetting.DPISnapSwich;
+                        dpiCommand[4] = (byte)AdSetting.DPISnapSwich;
+                        dpiCommand[5] = (byte)AdSetting.DPISnapSwich;
                         break;
                 }
-                DeviceInfo._628HID.SendToDevice64(DPI1);
-                System.Threading.Thread.Sleep(50);
+                DeviceInfo._628HID.SendToDevice64(dpiCommand);
+                Thread.Sleep(50);
             }
 
             // Each command is followed by a pause, so the device receives them one at a time in
@@ -865,17 +859,17 @@ namespace MG400
             ReportRate[1] = 0x0A;
             ReportRate[2] = (byte)AdSetting.ReportRate;
             DeviceInfo._628HID.SendToDevice64(ReportRate);
-            System.Threading.Thread.Sleep(50);
+            Thread.Sleep(50);
 
             AdSetting.AngleSnapping = 0;
             byte[] AngleSnapState = new byte[65];
             // Command 0x0E with byte 2 = 1 sets angle snapping. The same command with byte 2 = 0
             // sets lift height.
             AngleSnapState[1] = 0x0e;
-            AngleSnapState[2] = (byte)1;
+            AngleSnapState[2] = 1;
             AngleSnapState[3] = (byte)AdSetting.AngleSnapping;
             DeviceInfo._628HID.SendToDevice64(AngleSnapState);
-            System.Threading.Thread.Sleep(50);
+            Thread.Sleep(50);
 
             AdSetting.Height = 0;
             byte[] LiftHeightState = new byte[65];
@@ -883,7 +877,7 @@ namespace MG400
             LiftHeightState[2] = 0x00;
             LiftHeightState[3] = (byte)AdSetting.Height;
             DeviceInfo._628HID.SendToDevice64(LiftHeightState);
-            System.Threading.Thread.Sleep(100);
+            Thread.Sleep(100);
 
         }
 
@@ -958,7 +952,7 @@ namespace MG400
             OutBuff[30] = 0xFF;
 
             DeviceInfo._628HID.SendToDevice64(OutBuff);
-            System.Threading.Thread.Sleep(50);
+            Thread.Sleep(50);
         }
 
         /// <summary>
@@ -995,31 +989,31 @@ namespace MG400
         /// <param name="outbuff"></param>
         public void JoinByte(String title, Byte[] outbuff)
         {
-            string ms = string.Empty;
+            string text = string.Empty;
             // Bytes are written in decimal, separated by spaces.
             for (int i = 0; i < outbuff.Length; i++)
             {
-                ms = ms + outbuff[i] + " ";
+                text = text + outbuff[i] + " ";
             }
-            Debug.WriteLine(title + ":" + ms.Trim());
+            Debug.WriteLine(title + ":" + text.Trim());
         }
 
 
         public DataTable ConvertXMLToDataSet()
         {
-            string xmlStr = string.Empty;
+            string tablePath = string.Empty;
                 StringReader theReader = null;
             XmlTextReader theXMLReader = null;
             // The path depends on device type: PID_0x1654 reads from the MG628UA folder and every
             // other type from MG628UC.
             if (DeviceInfo._628HID.MyDeviceType == Common.HIDClass.DeviceType.PID_0x1654)
-                xmlStr = Application.StartupPath + "\\MG628UA\\DataFile\\GT300LanguageFile\\table.xml";
+                tablePath = Application.StartupPath + "\\MG628UA\\DataFile\\GT300LanguageFile\\table.xml";
             else
-                xmlStr = Application.StartupPath + "\\MG628UC\\DataFile\\GT300LanguageFile\\table.xml";
+                tablePath = Application.StartupPath + "\\MG628UC\\DataFile\\GT300LanguageFile\\table.xml";
             try
             {
                 DataSet ds = new DataSet();
-                theReader = new StringReader(File.ReadAllText(xmlStr));
+                theReader = new StringReader(File.ReadAllText(tablePath));
                 theXMLReader = new XmlTextReader(theReader);
                 // With no resolver, external DTDs and entities are not fetched.
                 theXMLReader.XmlResolver = null;

@@ -969,7 +969,7 @@ namespace MG400
         public bool SetDriverType(HIDClass.DeviceType type, AdvancedSettingEntity AdSetting )
         {
             // The result is never set, so this always returns false.
-            bool falg = false;
+            bool result = false;
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(AppticonCurrentDir);
@@ -991,7 +991,7 @@ namespace MG400
             }
             // Saved even when nothing changed.
             xmldoc.Save(AppticonCurrentDir);
-            return falg;
+            return result;
         }
         #endregion
 
@@ -1004,7 +1004,7 @@ namespace MG400
         public bool DPIUpdate(AdvancedSettingEntity AdSetting)
         {
             // Always returns false.
-            bool falg = false;
+            bool result = false;
             XmlDocument xmldoc = new XmlDocument();
             xmldoc.XmlResolver = null;
             xmldoc.Load(AppticonCurrentDir);
@@ -1017,7 +1017,7 @@ namespace MG400
             }
 
             xmldoc.Save(AppticonCurrentDir);
-            return falg;
+            return result;
         }
         #endregion
 
