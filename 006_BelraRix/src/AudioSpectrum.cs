@@ -300,9 +300,9 @@ namespace BelraRix
                     bRet = int.TryParse(pXmlSwitch.InnerText, out xmlInfo.iSwitch);
 
             }
-            catch (Exception val)
+            catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + val.Message);
+                ACLog.getInstance().WriteLog("[" + typeof(AudioSpectrum).Name + "][" + System.Reflection.MethodInfo.GetCurrentMethod().Name + "] " + "Exception: " + ex.Message);
                 return null;
             }
 
@@ -572,13 +572,13 @@ namespace BelraRix
                 if (m_spectrumDataList.Count == 0)
                     return;
 
-                byte[] array = m_spectrumDataList.ToArray();
+                byte[] levels = m_spectrumDataList.ToArray();
 
                 // 產生頻譜字串
-                m_xmlInfo.strSpectrum = Encoding.GetEncoding("ISO-8859-1").GetString(array);
-                string strUdpXml = GenerateXml(m_xmlInfo);
+                m_xmlInfo.strSpectrum = Encoding.GetEncoding("ISO-8859-1").GetString(levels);
+                string strXml = GenerateXml(m_xmlInfo);
 
-                byte[] sendBytes = Encoding.UTF8.GetBytes(strUdpXml);
+                byte[] sendBytes = Encoding.UTF8.GetBytes(strXml);
 
                 if (m_socket == null)
                 {

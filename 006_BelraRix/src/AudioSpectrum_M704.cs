@@ -485,13 +485,13 @@ namespace BelraRix
                     // Bands are spaced logarithmically over FFT bins, from 2^0 up to 2^10. For
                     // example, i=0 gives 1, i=16 gives 2^(160/31) ≈ 35, and i=31 gives 1024, which
                     // is clamped to 1023.
-                    int WPF = (int)Math.Pow(2.0, i * 10.0 / (m_iSpectrumLines - 1));
-                    if (WPF > 1023) WPF = 1023;
+                    int bandEnd = (int)Math.Pow(2.0, i * 10.0 / (m_iSpectrumLines - 1));
+                    if (bandEnd > 1023) bandEnd = 1023;
                     // Low bands can round to the same or a smaller bin than the last (i=1 gives
                     // 2^(10/31) ≈ 1.25, so 1). This forces every band to take at least one new
                     // bin, so no band is ever empty and iPos only grows.
-                    if (WPF <= iPos) WPF = iPos + 1;
-                    for (; iPos < WPF; iPos++)
+                    if (bandEnd <= iPos) bandEnd = iPos + 1;
+                    for (; iPos < bandEnd; iPos++)
                     {
                         // The offset of 1 skips FFT bin 0, the DC component. The highest index
                         // read is 1 + 1022 = 1023, which is the last element of the 1024-float

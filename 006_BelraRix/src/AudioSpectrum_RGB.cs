@@ -599,9 +599,9 @@ namespace BelraRix
 
                 m_iLastlevel = newlevel;
             }
-            catch (Exception exp)
+            catch (Exception ex)
             {
-                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] Exception: " + exp.Message);
+                ACLog.getInstance().WriteLog("[AudioSpectrum_RGB][AudioSpectrum_Tick] Exception: " + ex.Message);
             }
             finally { Monitor.Exit(m_spectrumDataList); }
         }

@@ -145,7 +145,7 @@ namespace BelraRix
         /// failure. Malformed XML is swallowed, and the caller gets whatever fields were read
         /// before the error.
         /// </summary>
-        private XmlInfo PaserCommonXmlItems(string strXml)
+        private XmlInfo ParseCommonXmlItems(string strXml)
         {
             XmlInfo xmlInfo = new XmlInfo();
             bool bRes = false;
@@ -183,9 +183,9 @@ namespace BelraRix
         {
             Socket clientSocket = (Socket)client;
             // Each client has its own buffer; text read past one command waits for the next.
-            Byte[] m_byteData = new byte[10240];
+            Byte[] byteData = new byte[10240];
             Decoder decoder = Encoding.UTF8.GetDecoder();
-            char[] chars = new char[m_byteData.Length];
+            char[] chars = new char[byteData.Length];
             string strPending = String.Empty;
 
             while (true)
@@ -198,7 +198,7 @@ namespace BelraRix
                     // holds at most 10240 bytes: part of a command, or several.
                     if (strPending.IndexOf("</root>") < 0)
                     {
-                        int bytes = clientSocket.Receive(m_byteData);
+                        int bytes = clientSocket.Receive(byteData);
                         // Receive returns 0 once the peer has closed its side, so the connection
                         // is torn down and this thread ends.
                         if (bytes <= 0)
@@ -206,7 +206,7 @@ namespace BelraRix
                             DestroySocket(clientSocket);
                             break;
                         }
-                        strPending += new string(chars, 0, decoder.GetChars(m_byteData, 0, bytes, chars, 0));
+                        strPending += new string(chars, 0, decoder.GetChars(byteData, 0, bytes, chars, 0));
                         continue;
                     }
 
@@ -217,7 +217,7 @@ namespace BelraRix
 
                     // A missing or unparsable command_id leaves iCmdId at its default. Such input
                     // falls to the default case below and is ignored.
-                    XmlInfo xmlInfoCmd = PaserCommonXmlItems(strXml);
+                    XmlInfo xmlInfoCmd = ParseCommonXmlItems(strXml);
                     switch (xmlInfoCmd.iCmdId)
                     {
                         case (int)ACLog.eCmdId.CID_PLUGIN_LAPTOP_BATTERY:

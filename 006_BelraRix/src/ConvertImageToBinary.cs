@@ -214,19 +214,19 @@ namespace BelraRix
 				}
 
 				int iFrameCount = 0;
-				int iHight = 0;
+				int iHeight = 0;
 				int iWidth = 0;
 				int iStartSize = 0;
 				if (bGif)
 				{
 					iFrameCount = gifBmpList.Count();
-					iHight = gifBmpList[0].bmp.Height;
+					iHeight = gifBmpList[0].bmp.Height;
 					iWidth = gifBmpList[0].bmp.Width;
 					// Odd dimensions are trimmed by one so each row splits into whole pixel pairs.
 					// The buffers are sized from the untrimmed size, so the trimmed indices always
 					// fit.
-					if (iHight % 2 != 0)
-						iHight--;
+					if (iHeight % 2 != 0)
+						iHeight--;
 					if (iWidth % 2 != 0)
 						iWidth--;  
 					if (iFrameCount == 1)
@@ -238,10 +238,10 @@ namespace BelraRix
 				else
 				{
 					iFrameCount = 1;
-					iHight = bmp.Height;
+					iHeight = bmp.Height;
 					iWidth = bmp.Width;
-					if (iHight % 2 != 0)
-						iHight--;
+					if (iHeight % 2 != 0)
+						iHeight--;
 					if (iWidth % 2 != 0)
 						iWidth--;
 					iStartSize = iBinaryStartSize;
@@ -250,7 +250,7 @@ namespace BelraRix
 				
 				for (int i=0;i< iFrameCount;i++)
 				{
-					for(int j= iHight - 1; j>=0 ;j--)	// from left to right, bottom to top
+					for(int j= iHeight - 1; j>=0 ;j--)	// from left to right, bottom to top
 					{
 						for (int k=0; k<iWidth;k++ )
 						{
@@ -265,22 +265,22 @@ namespace BelraRix
 							byte bytPixel = color.R;
 							// The index depends only on j and k, so scanning rows downward does
 							// not change the stored layout. Buffer row l is image row l.
-							int iState = j * iWidth + k;
-							bytFrame_1_Pixel[i, iState] = bytPixel;
+							int iIndex = j * iWidth + k;
+							bytFrame_1_Pixel[i, iIndex] = bytPixel;
 						}
 					}
 
-					int iGifFile = 0;
-					for (int l = 0; l < iHight; l++)	// from left to right bottom to top
+					int iPacked = 0;
+					for (int l = 0; l < iHeight; l++)	// from left to right bottom to top
 					{
 						for (int m = 0; m < iWidth; m += 2)
 						{
-							int iPath0 = l * iWidth + m;
-							int iPath1 = l * iWidth + m + 1;
-							int iBinaryDigitPixel = MergePixel(bytFrame_1_Pixel[i, iPath0], bytFrame_1_Pixel[i, iPath1]);
+							int iIndex0 = l * iWidth + m;
+							int iIndex1 = l * iWidth + m + 1;
+							int iBinaryDigitPixel = MergePixel(bytFrame_1_Pixel[i, iIndex0], bytFrame_1_Pixel[i, iIndex1]);
 
-							byte[] bytFile = (BitConverter.GetBytes(iBinaryDigitPixel));
-							bytFrame_2_Pixel[i, iGifFile++] = bytFile[0];
+							byte[] bytFile = BitConverter.GetBytes(iBinaryDigitPixel);
+							bytFrame_2_Pixel[i, iPacked++] = bytFile[0];
 						}
 					}
 				}
@@ -336,7 +336,7 @@ namespace BelraRix
 				// Frame data follows the header with no padding, width*height/2 bytes per frame.
 				for (int k = 0; k < iFrameCount; k++)
 				{
-					for (int i = 0; i < iWidth * iHight / 2; i++)	// from left to right bottom to top
+					for (int i = 0; i < iWidth * iHeight / 2; i++)	// from left to right bottom to top
 					{
 						fileStream.WriteByte(bytFrame_2_Pixel[k, i]);
 					}
@@ -384,33 +384,33 @@ namespace BelraRix
                 }
 
                 int iFrameCount = 0;
-                int iHight = 0;
+                int iHeight = 0;
                 int iWidth = 0;
 
                 if (bGif)
                 {
                     iFrameCount = gifBmpList.Count();
-                    iHight = gifBmpList[0].bmp.Height;
+                    iHeight = gifBmpList[0].bmp.Height;
                     iWidth = gifBmpList[0].bmp.Width;
-                    if (iHight % 2 != 0)
-                        iHight--;
+                    if (iHeight % 2 != 0)
+                        iHeight--;
                     if (iWidth % 2 != 0)
                         iWidth--;
                 }
                 else
                 {
                     iFrameCount = 1;
-                    iHight = bmp.Height;
+                    iHeight = bmp.Height;
                     iWidth = bmp.Width;
-                    if (iHight % 2 != 0)
-                        iHight--;
+                    if (iHeight % 2 != 0)
+                        iHeight--;
                     if (iWidth % 2 != 0)
                         iWidth--;
                 }
 
                 for (int i = 0; i < iFrameCount; i++)
                 {
-                    for (int j = iHight - 1; j >= 0; j--)   // from left to right, bottom to top
+                    for (int j = iHeight - 1; j >= 0; j--)   // from left to right, bottom to top
                     {
                         for (int k = 0; k < iWidth; k++)
                         {
@@ -422,22 +422,22 @@ namespace BelraRix
                                 color = bmp.GetPixel(k, j);
 
                             byte bytPixel = color.R;
-                            int iState = j * iWidth + k;
-                            bytFrame_1_Pixel[i, iState] = bytPixel;
+                            int iIndex = j * iWidth + k;
+                            bytFrame_1_Pixel[i, iIndex] = bytPixel;
                         }
                     }
 
-                    int iGifFile = 0;
-                    for (int l = 0; l < iHight; l++)   // from left to right bottom to top
+                    int iPacked = 0;
+                    for (int l = 0; l < iHeight; l++)   // from left to right bottom to top
                     {
                         for (int m = 0; m < iWidth; m += 2)
                         {
-                            int iPath0 = l * iWidth + m;
-                            int iPath1 = l * iWidth + m + 1;
-                            int iBinaryDigitPixel = MergePixel(bytFrame_1_Pixel[i, iPath0], bytFrame_1_Pixel[i, iPath1]);
+                            int iIndex0 = l * iWidth + m;
+                            int iIndex1 = l * iWidth + m + 1;
+                            int iBinaryDigitPixel = MergePixel(bytFrame_1_Pixel[i, iIndex0], bytFrame_1_Pixel[i, iIndex1]);
 
-                            byte[] bytFile = (BitConverter.GetBytes(iBinaryDigitPixel));
-                            bytFrame_2_Pixel[i, iGifFile++] = bytFile[0];
+                            byte[] bytFile = BitConverter.GetBytes(iBinaryDigitPixel);
+                            bytFrame_2_Pixel[i, iPacked++] = bytFile[0];
                         }
                     }
                 }
@@ -453,7 +453,7 @@ namespace BelraRix
 
                 for (int k = 0; k < iFrameCount; k++)
                 {
-                    for (int i = 0; i < iWidth * iHight / 2; i++)   // from left to right bottom to top
+                    for (int i = 0; i < iWidth * iHeight / 2; i++)   // from left to right bottom to top
                     {
                         fileStream.WriteByte(bytFrame_2_Pixel[k, i]);
                     }

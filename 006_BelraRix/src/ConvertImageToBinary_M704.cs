@@ -181,8 +181,8 @@ namespace BelraRix
 
         public string GetBinaryFile(string strFilePath)
         {
-            int HEADER_COUNT_SECOND = 4;
-            int HEADER_COUNT_THIRS = 0;
+            int stillHeaderSize = 4;
+            int gifHeaderSize = 0;
             string strOutPath = "";
             Bitmap bmp = null;
             bool GIF_Flag = false;
@@ -202,7 +202,7 @@ namespace BelraRix
                     bmpList = LoadGif(strFilePath);
                     // Animated header size is a 2-byte frame count plus 2 bytes of duration per
                     // frame. For example, 3 frames give 3 * 2 + 2 = 8 header bytes.
-                    HEADER_COUNT_THIRS = bmpList.Count() * 2 + 2;
+                    gifHeaderSize = bmpList.Count() * 2 + 2;
                     // Every frame's buffers are sized from frame 0's full, untrimmed dimensions.
                     // The row stride used below is the trimmed outWidth, so the trimmed image
                     // always fits in these buffers.
@@ -235,9 +235,9 @@ namespace BelraRix
                     // A GIF with a single frame gets the same fixed 4-byte header as a still
                     // image.
                     if (outCount == 1)
-                        HeaderCount = HEADER_COUNT_SECOND;
+                        HeaderCount = stillHeaderSize;
                     else
-                        HeaderCount = HEADER_COUNT_THIRS;
+                        HeaderCount = gifHeaderSize;
                     auOutputBuffer = new byte[HeaderCount];
                 }
                 else
@@ -249,7 +249,7 @@ namespace BelraRix
                         outHeight = outHeight - 1;
                     if (outWidth % 2 != 0)
                         outWidth = outWidth - 1;
-                    HeaderCount = HEADER_COUNT_SECOND;
+                    HeaderCount = stillHeaderSize;
                     auOutputBuffer = new byte[HeaderCount];
                 }
                 // Get Byte Data
@@ -303,15 +303,15 @@ namespace BelraRix
                 {
                     // The frame count goes into the first two header bytes, low byte first. Counts
                     // above 65535 would lose their high bits.
-                    byte[] ouCountArr = BitConverter.GetBytes(outCount);
-                    auOutputBuffer[0] = ouCountArr[0];
-                    auOutputBuffer[1] = ouCountArr[1];
-                    for (int k = 2; k < HEADER_COUNT_THIRS; k = k + 2)
+                    byte[] countBytes = BitConverter.GetBytes(outCount);
+                    auOutputBuffer[0] = countBytes[0];
+                    auOutputBuffer[1] = countBytes[1];
+                    for (int k = 2; k < gifHeaderSize; k = k + 2)
                     {
                         // Header byte k maps to frame k / 2 - 1, so k = 2 is frame 0 and k = 4 is
                         // frame 1.
                         int index_frame = k / 2 - 1;
-                        byte[] array = BitConverter.GetBytes(bmpList[index_frame++].iDuration);
+                        byte[] array = BitConverter.GetBytes(bmpList[index_frame].iDuration);
                         // A duration whose low two bytes are both zero is written as 0x3E (62) in
                         // the low byte instead. This keeps each frame's stored duration from being
                         // zero.
