@@ -91,7 +91,7 @@ namespace ElraTor
                     modelNum,
                     cardIndex = Utilities.GetDeviceCardIndex(modelNum),
                     deviceType = devType.ToString(),
-                    connMode = Utilities.GetModleConnMode(modelNum).ToString(),
+                    connMode = Utilities.GetModelConnMode(modelNum).ToString(),
                     deviceSn = Marshal.PtrToStringUni(device_sn),
                     dongleSn = Marshal.PtrToStringUni(dongle_sn),
                     type = Marshal.PtrToStringUni(type),

@@ -16,7 +16,7 @@ namespace ElraTor
         [DllImport("UnifyDeviceDetector.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern bool SetUnifyScannerDllPath([MarshalAs(UnmanagedType.LPWStr)] string path);
         [DllImport("UnifyDeviceDetector.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void DetectedUnifyDgProcess(bool acceptEmplyList);
+        public static extern void DetectedUnifyDgProcess(bool acceptEmptyList);
 
         public static DeviceChangeCallback cbfunc;
         public static readonly HashSet<string> UnifyDongleWhiteTable = new HashSet<string>()

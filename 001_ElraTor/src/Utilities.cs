@@ -112,7 +112,7 @@ namespace ElraTor
 
         //USB: connected via USB cable, BT: connected with dongle or dual-mode
 
-        public static ModelConnMode GetModleConnMode(string modelNum)
+        public static ModelConnMode GetModelConnMode(string modelNum)
         {
             try
             {
@@ -135,11 +135,11 @@ namespace ElraTor
                 {
                     return ModelConnMode.DG;
                 }
-                AcLogger.getInstance().OutputLogStrA("[Err][GetModleConnMode] config.ini data missing. Set model number " + modelNum + " as UNKNOWN.");
+                AcLogger.getInstance().OutputLogStrA("[Err][GetModelConnMode] config.ini data missing. Set model number " + modelNum + " as UNKNOWN.");
             }
             catch (Exception ex)
             {
-                AcLogger.getInstance().OutputLogStrA("[Err][GetModleConnMode] IniParser Exception caught: " + ex.Message);
+                AcLogger.getInstance().OutputLogStrA("[Err][GetModelConnMode] IniParser Exception caught: " + ex.Message);
             }
             return ModelConnMode.UNKNOWN;
         }
