@@ -247,7 +247,7 @@ namespace FWUpdater
         {
             this.updateThread.Abort();
 
-            RebootsComputer();
+            RebootComputer();
 
             this.Close();
         }
@@ -258,7 +258,7 @@ namespace FWUpdater
             // before the window closes.
             if( 0 == Program.u_result )
             {
-                RebootsComputer();
+                RebootComputer();
                 Thread.Sleep(2000);
                 this.Close();
             }
@@ -269,7 +269,7 @@ namespace FWUpdater
             DragMove();
         }
 
-        private void RebootsComputer()
+        private void RebootComputer()
         {
             try
             {
