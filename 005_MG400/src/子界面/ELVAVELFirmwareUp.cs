@@ -142,9 +142,9 @@ namespace MG400.子界面
             if (File.Exists(fName))
             {
                 // Gives the bootloader about 20 one-second polls, after the 10-second wait in
-                // SetUpDateMode.
+                // SetUpdateMode.
                 TimeCount = 20;
-                Thread thread = new Thread(new ThreadStart(SetUpDateMode));
+                Thread thread = new Thread(new ThreadStart(SetUpdateMode));
                 thread.Start();
 
             }
@@ -169,7 +169,7 @@ namespace MG400.子界面
              Environment.Exit(0); 
         }
         #endregion
-        public void SetUpDateMode()
+        public void SetUpdateMode()
         {
             Debug.WriteLine("进入BootLoader模式");
             // 65-byte report; index 0 stays zero and the command bytes start at index 1.
